@@ -1,0 +1,17 @@
+using System;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework;
+
+namespace Common.Scene
+{
+	/// <summary>
+	/// Implements a basic Object that is rendered in a BasicScene type.
+	/// </summary>
+	public class DefaultGameObject : GameObject
+	{
+		/// <summary>
+		/// Model-backed object with no behaviour beyond GameObject.
+		/// </summary>
+		public DefaultGameObject(Model model) : base(model) {}
+	}
+}

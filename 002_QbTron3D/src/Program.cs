@@ -1,0 +1,19 @@
+namespace QbTron3D
+{
+    /// <summary>
+    /// The main class.
+    /// </summary>
+    static class Program
+    {
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        static void Main(string[] args)
+        {
+            // Disposing the game on exit releases its graphics device and content, even if Run
+            // throws.
+            using (var game = new TheGame())
+                game.Run();
+        }
+    }
+}
