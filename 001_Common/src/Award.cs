@@ -113,7 +113,7 @@ namespace Common
 
 		public Awards(int max)
 		{
-			// Indices 0, 1 and 2 are tied to Easy, Med and Hard in Apply, so MaxAwards must be at
+			// Indices 0, 1 and 2 are tied to Easy, Medium and Hard in Apply, so MaxAwards must be at
 			// least 3.
 			awards = new Award[max]; 
 			awards[0] = new Award("Beginner Gem", "Completed On Easy", "award1");
@@ -154,7 +154,7 @@ namespace Common
 					case BaseOptions.Difficulty.Easy:
 						TryAward(0, raw);
 						break;
-					case BaseOptions.Difficulty.Med:
+					case BaseOptions.Difficulty.Medium:
 						TryAward(0, raw);
 						TryAward(1, raw);
 						break;

@@ -348,8 +348,8 @@ namespace QbTron3D
         }
 
         /// <summary>
-        /// Cubes at or beyond depth are not checked. LEFT tests column X + 1 and RIGHT tests column
-        /// X − 1. FORWARD tests the layer toward 0.
+        /// Cubes at or beyond depth are not checked. Right tests column X + 1 and Left tests column
+        /// X − 1. Forth tests the layer toward 0.
         /// </summary>
         public bool CanMove(DatumPiece datum, Common.Direction dir)
         {
@@ -366,27 +366,27 @@ namespace QbTron3D
 
                     switch (dir)
                     {
-                        case Common.Direction.LEFT:
+                        case Common.Direction.Right:
                             result = index.X + 1 < width &&
                                      slice.slots[(int)index.X + 1][(int)index.Y] == null;
                             break;
 
-                        case Common.Direction.RIGHT:
+                        case Common.Direction.Left:
                             result = index.X - 1 >= 0 &&
                                      slice.slots[(int)index.X - 1][(int)index.Y] == null;
                             break;
 
-                        case Common.Direction.UP:
+                        case Common.Direction.Up:
                             result = index.Y + 1 < height &&
                                      slice.slots[(int)index.X][(int)index.Y + 1] == null;
                             break;
 
-                        case Common.Direction.DOWN:
+                        case Common.Direction.Down:
                             result = index.Y - 1 >= 0 &&
                                      slice.slots[(int)index.X][(int)index.Y - 1] == null;
                             break;
 
-                        case Common.Direction.FORWARD:
+                        case Common.Direction.Forth:
                             result = index.Z - 1 >= 0 &&
                                       slices[(int)index.Z - 1].slots[(int)index.X][(int)index.Y] == null;
                             break;

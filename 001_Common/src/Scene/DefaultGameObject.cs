@@ -7,7 +7,7 @@ namespace Common.Scene
 	/// <summary>
 	/// Implements a basic Object that is rendered in a BasicScene type.
 	/// </summary>
-	public class DefaultGameObject : GameObject
+	public class DefaultGameObject : Common.DefaultGameObject
 	{
 		/// <summary>
 		/// Model-backed object with no behaviour beyond GameObject.

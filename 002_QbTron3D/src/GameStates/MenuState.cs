@@ -128,7 +128,7 @@ namespace QbTron3D.GameStates
 
 		private void mainOptionsDlg_ClosedEvent(Dialog.UserAction action)
 		{
-			if(action == Dialog.UserAction.Select)
+			if(action == Dialog.UserAction.OK)
 			{
 				int selected = mainOptionsDlg.Selected;
 				switch (options[selected].Name)

@@ -673,7 +673,7 @@ namespace QbTron3D.GameStates
             {
                 // Reacts while Enter is held, not only on the press. Each repeat starts only once
                 // the previous slide is complete.
-                MoveDatum(Direction.In);
+                MoveDatum(Direction.Forth);
             }
             else if (ks.IsKeyDown(Keys.Escape) && previousKeyboardState.IsKeyUp(Keys.Escape))
             {
@@ -797,7 +797,7 @@ namespace QbTron3D.GameStates
                     case Direction.Down:
                         currentMove = new Slide(Axis.Y, -SlideSpeed);
                         return;
-                    case Direction.In :
+                    case Direction.Forth :
                         // Moves at twice the slide speed, like the automatic slide.
                         currentMove = new Slide(Axis.Z, -SlideSpeed*2);
                         return;
@@ -854,7 +854,7 @@ namespace QbTron3D.GameStates
             {
                 // Held, not single-press, so holding the trigger keeps pushing the datum in, one
                 // slide after another.
-                MoveDatum(Direction.In);
+                MoveDatum(Direction.Forth);
             }
             else if (Util.SinglePress(Buttons.LeftShoulder, gameState, previousGamePadState))
             {

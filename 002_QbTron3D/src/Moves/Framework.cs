@@ -12,7 +12,7 @@ namespace QbTron3D.Moves
         /// <summary>
         /// A move acts on the active piece together with the stack.
         /// </summary>
-        void Apply(DatumPiece piece, QbTron3D.Moves.Stack stack);
+        void Apply(DatumPiece piece, QbTron3D.Stack stack);
         /// <summary>
         /// Tells the caller whether the move has finished.
         /// </summary>

@@ -43,16 +43,16 @@ namespace QbTron3D.Moves
             if (distance == 0)
             {
                 // Negative X and any Z step that is not positive fall through to Left. A Z slide
-                // is always checked as Forward, whatever the sign of the step.
+                // is always checked as Forth, whatever the sign of the step.
                 Direction direction = Direction.Left;
                 if (axis == Axis.X && step > 0)
                     direction = Direction.Right;
                 else if (axis == Axis.Y && step > 0)
-                    direction = Direction.South;
+                    direction = Direction.Up;
                 else if (axis == Axis.Y && step < 0)
-                    direction = Direction.North;
+                    direction = Direction.Down;
                 else if (axis == Axis.Z)
-                    direction = Direction.Forward;
+                    direction = Direction.Forth;
 
                 if (!stack.CanMove(piece, direction))
                     distance = MaxMove;

@@ -25,7 +25,7 @@ namespace QbTron3D.Panels
         private int score;
         private int hiScore;
         private int bonus;
-        private BaseOptions.Difficulty difficulty = BaseOptions.Difficulty.Med;
+        private BaseOptions.Difficulty difficulty = BaseOptions.Difficulty.Medium;
         private int stackWidth;
         private int stackHeight;
         private int stackDepth;
