@@ -31,6 +31,7 @@ namespace QbTron3D
         public TheGame()
         {
             graphics = new GraphicsDeviceManager(this);
+            graphics.PreparingDeviceSettings += graphics_PreparingDeviceSettings;
             InitVideo();
             graphics.PreferMultiSampling = true;
             Content.RootDirectory = "Content";

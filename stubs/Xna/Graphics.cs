@@ -118,7 +118,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public sealed class DisplayMode
     {
-        internal DisplayMode(int width, int height, int refreshRate, SurfaceFormat format)
+        public DisplayMode(int width, int height, int refreshRate, SurfaceFormat format)
         {
             Width = width; Height = height; RefreshRate = refreshRate; Format = format;
         }
@@ -146,7 +146,10 @@ namespace Microsoft.Xna.Framework.Graphics
     {
         public static GraphicsAdapter DefaultAdapter { get; } = new GraphicsAdapter();
         public DisplayMode CurrentDisplayMode { get; } = new DisplayMode(1280, 720, 60, SurfaceFormat.Color);
-        public IEnumerable<DisplayMode> SupportedDisplayModes { get { return new[] { CurrentDisplayMode }; } }
+        /// <summary>Test hook: settable, so a test can offer more modes than the one.</summary>
+        public IEnumerable<DisplayMode> SupportedDisplayModes { get; set; }
+
+        private GraphicsAdapter() { SupportedDisplayModes = new[] { CurrentDisplayMode }; }
 
         public bool CheckDepthStencilMatch(DeviceType deviceType, SurfaceFormat adapterFormat,
             SurfaceFormat renderTargetFormat, DepthFormat depthStencilFormat) { return true; }

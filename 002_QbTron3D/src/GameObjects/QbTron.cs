@@ -488,9 +488,8 @@ namespace QbTron3D.GameObjects
 
 		private string GetRandomMessage(string[] messages)
 		{
-			// Random.Next excludes its upper bound, so the last entry of the array is never
-			// chosen.
-			return messages[Util.Random.Next(0, messages.Length - 1)];
+			// Random.Next excludes its upper bound, so every entry can be chosen.
+			return messages[Util.Random.Next(0, messages.Length)];
 		}
 
 		public void Talk()

@@ -97,6 +97,10 @@ namespace QbTron3D.GameStates
 			errorDlg.Load(content);
 			errorDlg.ClosedEvent += new Dialog.Closed(errorDlg_ClosedEvent);
 
+			thankYouDlg = new ThankYouDialog(graphics);
+			thankYouDlg.Load(content);
+			thankYouDlg.ClosedEvent += new Dialog.Closed(thankYouDlg_ClosedEvent);
+
 			// The track is set to repeat a second time, after dialog setup.
 			Common.SoundProxy.RepeatTrack(true);
 
@@ -134,10 +138,9 @@ namespace QbTron3D.GameStates
 				switch (options[selected].Name)
 				{
 					case "New Game":
-						// Mission Text set to Off goes to MissionState and any other value goes
-						// straight to PlayState, so the mapping is inverted from the option's
-						// label.
-						if (((Common.Options.BaseOptions.Switch)Common.Options.MainOptions.Instance["Mission Text"].Value) == Common.Options.BaseOptions.Switch.Off)
+						// Mission Text set to On goes to MissionState and any other value goes
+						// straight to PlayState.
+						if (((Common.Options.BaseOptions.Switch)Common.Options.MainOptions.Instance["Mission Text"].Value) == Common.Options.BaseOptions.Switch.On)
 						{
 							Next = GetState(typeof(MissionState));
 						}
@@ -161,7 +164,6 @@ namespace QbTron3D.GameStates
 						break;
 					case "Thank-You Note":
 						mainOptionsDlg.Hide();
-						// thankYouDlg is never assigned here and this handler is never subscribed.
 						thankYouDlg.Show();
 						break;
 					case "Quit":

@@ -112,11 +112,14 @@ namespace QbTron3D.GameStates
             // Wrapping keeps the angle inside 0..2π so it does not grow without bound.
             q.orientation.Y %= MathHelper.TwoPi;
             GamePadState gamePadState = GamePad.GetState(BaseState.controllingPlayer);
+            KeyboardState keyboardState = Keyboard.GetState();
 
-            // Only a fresh press of Start or A counts; the keyboard state is never read here.
-            this.complete = Util.SinglePress(Buttons.Start, gamePadState, previousGamePadState) || Util.SinglePress(Buttons.A, gamePadState, previousGamePadState);
+            // Only a fresh press of Start or A, or of Enter on the keyboard, counts.
+            this.complete = Util.SinglePress(Buttons.Start, gamePadState, previousGamePadState) || Util.SinglePress(Buttons.A, gamePadState, previousGamePadState) ||
+                Util.SinglePress(Keys.Enter, keyboardState, previousKeyboardState);
 
             this.previousGamePadState = gamePadState;
+            this.previousKeyboardState = keyboardState;
         }
 
         /// <summary>

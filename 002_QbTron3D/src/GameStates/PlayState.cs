@@ -448,6 +448,7 @@ namespace QbTron3D.GameStates
 
             // Process input.
             ProcessXBoxInputs();
+            ProcessPCInputs();
         }
 
         /// <summary>
