@@ -33,6 +33,10 @@ namespace QbTron3D.Tests
             Guide.SimulateTrialMode = trial;
             Keyboard.SetState(new KeyboardState());
             GamePad.SetState(PlayerIndex.One, Pad());
+            // Dialogs share the last input they saw, across games: clear it, or an Enter still
+            // down when another test ended hides this test's first Enter in a dialog.
+            typeof(Common.Dialogs.Dialog).GetField("previousKeyboardState", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new KeyboardState());
+            typeof(Common.Dialogs.Dialog).GetField("previousGamepadState", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, Pad());
             MainOptions.Instance["Difficulty"].Value = BaseOptions.Difficulty.Easy;
             MainOptions.Instance["Mission Text"].Value = BaseOptions.Switch.On;
             MainOptions.Instance["Sound"].Value = BaseOptions.LevelSwitch.Medium;
