@@ -122,7 +122,6 @@ namespace QbTron3D
         /// </summary>
         public void InitXYZ()
         {
-            float half = GameConstants.CubeSize / 2f;
             for (int a = 0; a < Size; a++)
             {
                 for (int b = 0; b < Size; b++)
@@ -131,12 +130,19 @@ namespace QbTron3D
                     {
                         if (data[a][b][c] != null)
                         {
-                            data[a][b][c].position = position +
-                                new Vector3(a, b, c) * GameConstants.CubeSize + new Vector3(half);
+                            data[a][b][c].position = position + CellCentre(a, b, c);
                         }
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// Where the cube at index (a, b, c) sits, relative to Position.
+        /// </summary>
+        private static Vector3 CellCentre(int a, int b, int c)
+        {
+            return new Vector3(a, b, c) * GameConstants.CubeSize + new Vector3(GameConstants.CubeSize / 2f);
         }
 
         public void RotateRight()
@@ -175,7 +181,6 @@ namespace QbTron3D
         private void Turn(Vector3 angle)
         {
             Matrix turn = Matrix.CreateFromYawPitchRoll(angle.Y, angle.X, angle.Z);
-            var half = new Vector3(GameConstants.CubeSize / 2f);
             var cubes = new List<GameObject>();
             var cells = new List<Vector3>();
             for (int a = 0; a < Size; a++)
@@ -186,8 +191,8 @@ namespace QbTron3D
                     {
                         if (data[a][b][c] != null)
                         {
-                            Vector3 offset = new Vector3(a, b, c) * GameConstants.CubeSize + half - Axis;
-                            cells.Add((Vector3.Transform(offset, turn) + Axis - half) / GameConstants.CubeSize);
+                            Vector3 turned = Vector3.Transform(CellCentre(a, b, c) - Axis, turn) + Axis;
+                            cells.Add((turned - CellCentre(0, 0, 0)) / GameConstants.CubeSize);
                             cubes.Add(data[a][b][c]);
                             data[a][b][c] = null;
                         }
