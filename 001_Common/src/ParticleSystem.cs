@@ -32,11 +32,6 @@ namespace Common
 		private Matrix view;
 		private Matrix projection;
 
-		internal int ActiveCount
-		{
-			get { return activeCount; }
-		}
-
 		protected ParticleSystem(Game game, ContentManager content)
 			: base(game)
 		{

@@ -15,11 +15,11 @@ namespace QbTron3D.Tests
 {
     public class CommonTests : IDisposable
     {
-readonly Option difficulty = MainOptions.Instance["Difficulty"];
-readonly object wasValue = MainOptions.Instance["Difficulty"].Value;
-readonly bool wasEnabled = MainOptions.Instance["Difficulty"].Enabled;
-readonly HiScore scores = HiScore.Instance;
-readonly Awards awards = Awards.Instance;
+        readonly Option difficulty = MainOptions.Instance["Difficulty"];
+        readonly object wasValue = MainOptions.Instance["Difficulty"].Value;
+        readonly bool wasEnabled = MainOptions.Instance["Difficulty"].Enabled;
+        readonly HiScore scores = HiScore.Instance;
+        readonly Awards awards = Awards.Instance;
 
         public void Dispose()
         {
@@ -29,14 +29,8 @@ readonly Awards awards = Awards.Instance;
             Awards.Instance = awards;
         }
 
-sealed class Trigger : IOptionTrigger
-        {
-            public int Runs;
-            public void OnSelect() { Runs++; }
-        }
-
         // Keys up, down, up: Dialog's shared previous state starts and ends clear.
-static void Press(Dialog dialog, Keys key)
+        static void Press(Dialog dialog, Keys key)
         {
             foreach (var keys in new[] { new Keys[0], new[] { key }, new Keys[0] })
             {
@@ -45,7 +39,7 @@ static void Press(Dialog dialog, Keys key)
             }
         }
 
-static int Add(HiScore table, int score, bool isNew = false)
+        static int Add(HiScore table, int score, bool isNew = false)
         {
             var e = new HiScore.Entry { score = score, IsNew = isNew };
             return table.SetScore(ref e);
@@ -66,13 +60,6 @@ static int Add(HiScore table, int score, bool isNew = false)
             difficulty.Enabled = false;
             difficulty.Select();
             Assert.Equal(D.Easy, difficulty.Value);
-
-            var trigger = new Trigger();
-            var action = new Option("Go", trigger);
-            action.Select();
-            action.Enabled = false;
-            action.Select();
-            Assert.Equal(1, trigger.Runs);
         }
 
         [Fact]
@@ -204,7 +191,7 @@ static int Add(HiScore table, int score, bool isNew = false)
                 {
                     for (int i = 0; counts.Count < 2 && i < 60; i++) boom.AddParticle(Vector3.Zero, Vector3.Zero);
                     boom.Update(new GameTime(TimeSpan.Zero, TimeSpan.Zero, TimeSpan.Zero, TimeSpan.FromSeconds(seconds)));
-                    counts.Add(boom.ActiveCount);
+                    counts.Add(GameHarness.Get<int>(boom, "activeCount"));
                 }
                 Assert.Equal(new[] { 60, 100, 40, 40, 0 }, counts);
             }

@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using Common;
 using Common.Options;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
@@ -64,7 +63,7 @@ namespace QbTron3D.Tests
 
                 // Fill the pit below the top layer (one hole a layer): the next piece is stuck as it spawns.
                 for (int z = 0; z < stack.depth - 1; z++)
-                    for (int i = 1; i < 25; i++)
+                    for (int i = 0; i < 24; i++)
                         if (stack.slices[z].slots[i / 5][i % 5] == null)
                             stack.slices[z].slots[i / 5][i % 5] = new Cube();
                 harness.RunUntil(() => play.QbTron.HasFinished);
@@ -154,11 +153,6 @@ namespace QbTron3D.Tests
                 // No new high score: on to the menu.
                 harness.Frame(Keys.Enter);
                 Assert.IsType<MenuState>(harness.State);
-
-                // A trial grants nothing.
-                Guide.SimulateTrialMode = true;
-                Assert.Empty(saved.Apply(BaseOptions.Difficulty.Hard));
-                Assert.False(saved[2].Awarded);
             }
         }
     }

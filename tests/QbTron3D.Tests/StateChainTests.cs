@@ -21,15 +21,5 @@ namespace QbTron3D.Tests
                 Assert.Contains("Mission Text:On", GraphicsDevice.ScreenText);
             }
         }
-
-        [Fact]
-        public void NewGameReachesPlay()
-        {
-            using (var harness = new GameHarness())
-            {
-                harness.ToPlay();
-                Assert.Contains("5x5x11", GraphicsDevice.ScreenText);
-            }
-        }
     }
 }

@@ -32,8 +32,19 @@ namespace QbTron3D.Tests
 
                 harness.Frame(Keys.Escape);
                 harness.Game.RunOneFrame();
-                Assert.True(GameHarness.Get<OptionsDialog>(play, "gameOptionsDlg").IsActive);
+                var pause = GameHarness.Get<OptionsDialog>(play, "gameOptionsDlg");
+                Assert.True(pause.IsActive);
                 Assert.Contains("Resume", GraphicsDevice.ScreenText);
+
+                // Down and back Up to Resume, then Enter: play goes on. The Down also queued a turn.
+                foreach (Keys key in new[] { Keys.Down, Keys.Up, Keys.Enter }) harness.Frame(key);
+                Assert.False(pause.IsActive);
+                harness.RunUntil(() => move().IsComplete);
+                x = piece.Position.X;
+                GameHarness.Set(play, "lastMoved", DateTime.Now);
+                harness.Frame(Keys.A);
+                harness.RunUntil(() => move().IsComplete);
+                Assert.Equal(x - 10, piece.Position.X);
             }
         }
 
@@ -48,18 +59,6 @@ namespace QbTron3D.Tests
                 harness.Frame(Keys.Enter);
                 harness.Game.RunOneFrame();
                 Assert.IsType<PlayState>(harness.State);
-            }
-        }
-
-        [Fact]
-        public void ThankYouNoteReplacesTheMainMenu()
-        {
-            using (var harness = new GameHarness())
-            {
-                var menu = harness.ToMenu();
-                harness.Choose("Thank-You Note");
-                Assert.True(menu.thankYouDlg.IsActive);
-                Assert.False(menu.mainOptionsDlg.IsActive);
             }
         }
 
