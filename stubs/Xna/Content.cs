@@ -1,5 +1,6 @@
 // Stand-in for XNA Game Studio 3.1 (Windows/DirectX/Xbox Live, not available here), written only
-// from how the game calls it. Assets are read from their source files (.png, .spritefont, .fx, .wav).
+// from how the game calls it. Assets are found by name: textures (.png), fonts (.spritefont), effects
+// (.fx) and songs (.wav) are read; meshes (.x) and sound effects (.wav) only have to be there.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -19,18 +20,18 @@ namespace Microsoft.Xna.Framework.Content
         public ContentLoadException(string message, Exception innerException = null) : base(message, innerException) { }
     }
 
-    public class ContentManager : IDisposable
+    public class ContentManager
     {
         private readonly Dictionary<string, object> loaded = new Dictionary<string, object>();
 
-        public ContentManager(IServiceProvider serviceProvider) : this(serviceProvider, "") { }
+        internal ContentManager(IServiceProvider serviceProvider) : this(serviceProvider, "") { }
         public ContentManager(IServiceProvider serviceProvider, string rootDirectory)
         {
             ServiceProvider = serviceProvider;
             RootDirectory = rootDirectory;
         }
 
-        public IServiceProvider ServiceProvider { get; }
+        private IServiceProvider ServiceProvider { get; }
         /// <summary>A relative root is taken from AppContext.BaseDirectory.</summary>
         public string RootDirectory { get; set; }
 
@@ -60,8 +61,6 @@ namespace Microsoft.Xna.Framework.Content
             foreach (IDisposable asset in loaded.Values.OfType<IDisposable>()) asset.Dispose();
             loaded.Clear();
         }
-
-        public void Dispose() { Unload(); }
 
         private string Root { get { return Path.Combine(AppContext.BaseDirectory, RootDirectory ?? ""); } }
 
@@ -93,10 +92,10 @@ namespace Microsoft.Xna.Framework.Content
         private object Read(string file, Type type)
         {
             if (type == typeof(Texture2D)) return ReadPng(file);
-            if (type == typeof(Model)) return new Model(Device);
+            if (type == typeof(Model)) return new Model();
             if (type == typeof(SpriteFont)) return ReadFont(file);
             if (type == typeof(Effect)) return ReadEffect(file);
-            if (type == typeof(SoundEffect)) return new SoundEffect(ReadWavDuration(file));
+            if (type == typeof(SoundEffect)) return new SoundEffect();
             if (type == typeof(Song)) return new Song(ReadWavDuration(file));
             throw new ContentLoadException($"Cannot load \"{file}\" as {type.Name}.");
         }
@@ -144,8 +143,8 @@ namespace Microsoft.Xna.Framework.Content
                     if (head.StartsWith("technique"))
                     {
                         var passes = Regex.Matches(src.Substring(body, i - body), @"\bpass\s+(\w+)")
-                            .Select(m => new EffectPass(m.Groups[1].Value)).ToList();
-                        techniques.Add(new EffectTechnique(head.Split((char[])null, StringSplitOptions.RemoveEmptyEntries).ElementAtOrDefault(1), passes));
+                            .Select(m => new EffectPass()).ToList();
+                        techniques.Add(new EffectTechnique(passes));
                         statement.Clear();
                     }
                     else if (head.Contains('(')) statement.Clear();
@@ -157,8 +156,8 @@ namespace Microsoft.Xna.Framework.Content
                 else if (c == ';') { AddParameters(statement.ToString(), parameters); statement.Clear(); }
                 else statement.Append(c);
             }
-            if (techniques.Count == 0) techniques.Add(new EffectTechnique("Default", new[] { new EffectPass("P0") }));
-            return new Effect(Device, parameters, techniques);
+            if (techniques.Count == 0) techniques.Add(new EffectTechnique(new[] { new EffectPass() }));
+            return new Effect(parameters, techniques);
         }
 
         private static readonly string[] Modifiers = { "uniform", "extern", "shared", "const", "volatile", "row_major", "column_major" };

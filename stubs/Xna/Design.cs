@@ -2,5 +2,5 @@
 // from how the game calls it. The game only imports this namespace; this type makes it exist.
 namespace Microsoft.Xna.Framework.Design
 {
-    public class Vector3Converter : System.ComponentModel.TypeConverter { }
+    internal class Vector3Converter { }
 }

@@ -1,36 +1,24 @@
 // Stand-in for XNA Game Studio 3.1 (Windows/DirectX/Xbox Live, not available here), written only
-// from how the game calls it. Effects, models and vertex data: they hold values and draw nothing.
-using System;
+// from how the game calls it. Effects keep their parameters' values; models and vertex data draw nothing.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 
 namespace Microsoft.Xna.Framework.Graphics
 {
-    public enum VertexElementFormat { Single, Vector2, Vector3, Vector4, Color }
+    public enum VertexElementFormat { Single, Vector3, Color }
     public enum VertexElementMethod { Default }
-    public enum VertexElementUsage { Position, Normal, Color, TextureCoordinate, PointSize }
+    public enum VertexElementUsage { Position, Normal, Color, TextureCoordinate }
 
     public struct VertexElement
     {
         public VertexElement(short stream, short offset, VertexElementFormat elementFormat,
-            VertexElementMethod elementMethod, VertexElementUsage elementUsage, byte usageIndex)
-        {
-            Stream = stream; Offset = offset; VertexElementFormat = elementFormat;
-            VertexElementMethod = elementMethod; VertexElementUsage = elementUsage; UsageIndex = usageIndex;
-        }
-        public short Stream { get; }
-        public short Offset { get; }
-        public VertexElementFormat VertexElementFormat { get; }
-        public VertexElementMethod VertexElementMethod { get; }
-        public VertexElementUsage VertexElementUsage { get; }
-        public byte UsageIndex { get; }
+            VertexElementMethod elementMethod, VertexElementUsage elementUsage, byte usageIndex) { }
     }
 
-    public class VertexDeclaration : IDisposable
+    public class VertexDeclaration
     {
         public VertexDeclaration(GraphicsDevice graphicsDevice, VertexElement[] elements) { }
-        public void Dispose() { }
     }
 
     public class VertexBuffer { internal VertexBuffer() { } }
@@ -42,7 +30,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public string Name { get; }
         internal object Value { get; private set; }
         public void SetValue(bool value) { Value = value; }
-        public void SetValue(int value) { Value = value; }
         public void SetValue(float value) { Value = value; }
         public void SetValue(Vector2 value) { Value = value; }
         public void SetValue(Vector3 value) { Value = value; }
@@ -60,49 +47,43 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public sealed class EffectPass
     {
-        internal EffectPass(string name) { Name = name; }
-        public string Name { get; }
+        internal EffectPass() { }
         public void Begin() { }
         public void End() { }
     }
 
     public sealed class EffectTechnique
     {
-        internal EffectTechnique(string name, IList<EffectPass> passes) { Name = name; Passes = new ReadOnlyCollection<EffectPass>(passes); }
-        public string Name { get; }
+        internal EffectTechnique(IList<EffectPass> passes) { Passes = new ReadOnlyCollection<EffectPass>(passes); }
         public ReadOnlyCollection<EffectPass> Passes { get; }
     }
 
-    public class Effect : IDisposable
+    public class Effect
     {
-        internal Effect(GraphicsDevice graphicsDevice, IList<EffectParameter> parameters, IList<EffectTechnique> techniques)
+        internal Effect(IList<EffectParameter> parameters, IList<EffectTechnique> techniques)
         {
-            GraphicsDevice = graphicsDevice;
             Parameters = new EffectParameterCollection(parameters);
             Techniques = new ReadOnlyCollection<EffectTechnique>(techniques);
             CurrentTechnique = Techniques.FirstOrDefault();
         }
 
-        public GraphicsDevice GraphicsDevice { get; }
         public EffectParameterCollection Parameters { get; }
-        public ReadOnlyCollection<EffectTechnique> Techniques { get; }
+        internal ReadOnlyCollection<EffectTechnique> Techniques { get; }
         public EffectTechnique CurrentTechnique { get; set; }
         /// <summary>A copy whose parameters start with this effect's values.</summary>
         public Effect Clone(GraphicsDevice device)
         {
-            return new Effect(device, Parameters.Select(p => new EffectParameter(p.Name, p.Value)).ToList(), Techniques);
+            return new Effect(Parameters.Select(p => new EffectParameter(p.Name, p.Value)).ToList(), Techniques);
         }
         public void Begin() { }
         public void Begin(SaveStateMode saveStateMode) { }
         public void End() { }
-        public void Dispose() { }
     }
 
     public class BasicEffect : Effect
     {
-        internal BasicEffect(GraphicsDevice graphicsDevice)
-            : base(graphicsDevice, new EffectParameter[0],
-                   new[] { new EffectTechnique("BasicEffect", new[] { new EffectPass("P0") }) }) { }
+        internal BasicEffect()
+            : base(new EffectParameter[0], new[] { new EffectTechnique(new[] { new EffectPass() }) }) { }
 
         public Matrix World { get; set; } = Matrix.Identity;
         public Matrix View { get; set; } = Matrix.Identity;
@@ -127,9 +108,9 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public sealed class ModelMesh
     {
-        internal ModelMesh(GraphicsDevice graphicsDevice)
+        internal ModelMesh()
         {
-            Effects = new ReadOnlyCollection<Effect>(new Effect[] { new BasicEffect(graphicsDevice) });
+            Effects = new ReadOnlyCollection<Effect>(new Effect[] { new BasicEffect() });
             MeshParts = new ReadOnlyCollection<ModelMeshPart>(new[] { new ModelMeshPart() });
         }
         public ReadOnlyCollection<Effect> Effects { get; }
@@ -142,9 +123,9 @@ namespace Microsoft.Xna.Framework.Graphics
     /// <summary>Every model is one mesh with one BasicEffect and one part.</summary>
     public class Model
     {
-        internal Model(GraphicsDevice graphicsDevice)
+        internal Model()
         {
-            Meshes = new ReadOnlyCollection<ModelMesh>(new[] { new ModelMesh(graphicsDevice) });
+            Meshes = new ReadOnlyCollection<ModelMesh>(new[] { new ModelMesh() });
         }
         public ReadOnlyCollection<ModelMesh> Meshes { get; }
     }

@@ -16,45 +16,36 @@ namespace Microsoft.Xna.Framework
     public class GameTime
     {
         public GameTime() { }
+        /// <summary>Only the elapsed game time is kept: it is all the game reads.</summary>
         public GameTime(TimeSpan totalRealTime, TimeSpan elapsedRealTime, TimeSpan totalGameTime, TimeSpan elapsedGameTime)
         {
-            TotalRealTime = totalRealTime; ElapsedRealTime = elapsedRealTime;
-            TotalGameTime = totalGameTime; ElapsedGameTime = elapsedGameTime;
+            ElapsedGameTime = elapsedGameTime;
         }
-        public TimeSpan TotalRealTime { get; }
-        public TimeSpan ElapsedRealTime { get; }
-        public TimeSpan TotalGameTime { get; }
         public TimeSpan ElapsedGameTime { get; }
     }
 
     public sealed class GameServiceContainer : IServiceProvider
     {
         private readonly Dictionary<Type, object> services = new Dictionary<Type, object>();
-        public void AddService(Type type, object provider) { services[type] = provider; }
+        internal void AddService(Type type, object provider) { services[type] = provider; }
         public object GetService(Type type) { return services.TryGetValue(type, out object s) ? s : null; }
     }
 
-    public class GameComponent : IDisposable
+    public class GameComponent
     {
         public GameComponent(Game game) { Game = game; }
         public Game Game { get; }
-        public bool Enabled { get; set; } = true;
         public virtual void Initialize() { }
         public virtual void Update(GameTime gameTime) { }
-        public void Dispose() { Dispose(true); }
-        protected virtual void Dispose(bool disposing) { }
     }
 
     public class DrawableGameComponent : GameComponent
     {
         public DrawableGameComponent(Game game) : base(game) { }
         public GraphicsDevice GraphicsDevice { get { return Game.GraphicsDevice; } }
-        public bool Visible { get; set; } = true;
         public override void Initialize() { base.Initialize(); LoadContent(); }
         protected virtual void LoadContent() { }
-        protected virtual void UnloadContent() { }
         public virtual void Draw(GameTime gameTime) { }
-        protected override void Dispose(bool disposing) { UnloadContent(); base.Dispose(disposing); }
     }
 
     /// <summary>A component added after the game has initialized is initialized at once.</summary>
@@ -121,8 +112,6 @@ namespace Microsoft.Xna.Framework
     public class Game : IDisposable
     {
         private static readonly TimeSpan Step = TimeSpan.FromTicks(166667);
-        private readonly Stopwatch clock = new Stopwatch();
-        private TimeSpan totalGame, lastReal;
         private bool started, exiting;
         private string lastPrinted = "";
 
@@ -135,7 +124,7 @@ namespace Microsoft.Xna.Framework
 
         internal GraphicsDeviceManager GraphicsManager { get; set; }
         public GameComponentCollection Components { get; }
-        public GameServiceContainer Services { get; }
+        internal GameServiceContainer Services { get; }
         public ContentManager Content { get; set; }
         public GraphicsDevice GraphicsDevice { get { return GraphicsManager?.GraphicsDevice; } }
         public bool IsActive { get { return true; } }
@@ -151,13 +140,12 @@ namespace Microsoft.Xna.Framework
         protected virtual void UnloadContent() { }
         protected virtual void Update(GameTime gameTime)
         {
-            foreach (GameComponent component in Components.ToArray())
-                if (component.Enabled) component.Update(gameTime);
+            foreach (GameComponent component in Components.ToArray()) component.Update(gameTime);
         }
         protected virtual void Draw(GameTime gameTime)
         {
             foreach (DrawableGameComponent component in Components.OfType<DrawableGameComponent>().ToArray())
-                if (component.Visible) component.Draw(gameTime);
+                component.Draw(gameTime);
         }
 
         public void Exit() { exiting = true; }
@@ -198,7 +186,6 @@ namespace Microsoft.Xna.Framework
             started = true;
             if (GraphicsManager == null) new GraphicsDeviceManager(this);
             GraphicsManager.CreateDevice();
-            clock.Start();
             Initialize();
         }
 
@@ -206,10 +193,7 @@ namespace Microsoft.Xna.Framework
         {
             Keyboard.Poll();
             MediaPlayer.Advance(Step);
-            totalGame += Step;
-            TimeSpan real = clock.Elapsed;
-            var time = new GameTime(real, real - lastReal, totalGame, Step);
-            lastReal = real;
+            var time = new GameTime(TimeSpan.Zero, TimeSpan.Zero, TimeSpan.Zero, Step);
             GraphicsDevice.BeginFrame();
             Update(time);
             Draw(time);
@@ -218,13 +202,6 @@ namespace Microsoft.Xna.Framework
 
         public void Dispose()
         {
-            Dispose(true);
-            GC.SuppressFinalize(this);
-        }
-
-        protected virtual void Dispose(bool disposing)
-        {
-            foreach (GameComponent component in Components.ToArray()) component.Dispose();
             Content?.Unload();
             GraphicsManager?.Dispose();
         }

@@ -44,15 +44,8 @@ namespace Microsoft.Xna.Framework.GamerServices
 
     public sealed class AvatarDescription
     {
-        private AvatarDescription(byte[] description) { Description = description; }
-        public byte[] Description { get; }
-
-        public static AvatarDescription CreateRandom()
-        {
-            var description = new byte[1021];
-            Random.Shared.NextBytes(description);
-            return new AvatarDescription(description);
-        }
+        private AvatarDescription() { }
+        public static AvatarDescription CreateRandom() { return new AvatarDescription(); }
     }
 
     public class GamerServicesComponent : GameComponent

@@ -8,20 +8,20 @@ using System.Text;
 namespace Microsoft.Xna.Framework.Graphics
 {
     public enum SurfaceFormat { Color }
-    public enum DepthFormat { Unknown, Depth24Stencil8 }
+    public enum DepthFormat { Depth24Stencil8 }
     public enum MultiSampleType { None }
     public enum TextureUsage { None }
     public enum QueryUsages { None }
     public enum ResourceType { RenderTarget }
     public enum DeviceType { Hardware }
-    public enum CullMode { None, CullClockwiseFace, CullCounterClockwiseFace }
-    public enum Blend { Zero, One, SourceAlpha, InverseSourceAlpha }
-    public enum CompareFunction { Less, LessEqual, Greater }
+    public enum CullMode { CullCounterClockwiseFace }
+    public enum Blend { One, SourceAlpha, InverseSourceAlpha }
+    public enum CompareFunction { LessEqual }
     public enum PrimitiveType { PointList, TriangleList }
     public enum SpriteBlendMode { None, AlphaBlend, Additive }
     public enum SpriteSortMode { Deferred }
-    public enum SaveStateMode { None, SaveState }
-    [Flags] public enum SpriteEffects { None = 0, FlipHorizontally = 1, FlipVertically = 2 }
+    public enum SaveStateMode { SaveState }
+    [Flags] public enum SpriteEffects { None = 0, FlipHorizontally = 1 }
 
     public struct Color : IEquatable<Color>
     {
@@ -36,9 +36,6 @@ namespace Microsoft.Xna.Framework.Graphics
             R = (byte)Math.Clamp(r, 0, 255); G = (byte)Math.Clamp(g, 0, 255);
             B = (byte)Math.Clamp(b, 0, 255); A = (byte)Math.Clamp(a, 0, 255);
         }
-        public Color(Vector3 v) : this(new Vector4(v, 1)) { }
-        public Color(Vector4 v) : this(ToByte(v.X), ToByte(v.Y), ToByte(v.Z), ToByte(v.W)) { }
-        private static int ToByte(float f) { return (int)Math.Round(Math.Clamp(f, 0f, 1f) * 255); }
 
         public uint PackedValue { get { return (uint)(A << 24 | R << 16 | G << 8 | B); } }
         public Vector3 ToVector3() { return new Vector3(R / 255f, G / 255f, B / 255f); }
@@ -47,9 +44,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public static bool operator ==(Color a, Color b) { return a.PackedValue == b.PackedValue; }
         public static bool operator !=(Color a, Color b) { return a.PackedValue != b.PackedValue; }
         public bool Equals(Color other) { return this == other; }
-        public override bool Equals(object obj) { return obj is Color c && this == c; }
-        public override int GetHashCode() { return PackedValue.GetHashCode(); }
-        public override string ToString() { return "{R:" + R + " G:" + G + " B:" + B + " A:" + A + "}"; }
 
         private static Color Rgb(uint rgb) { return new Color((int)(rgb >> 16) & 255, (int)(rgb >> 8) & 255, (int)rgb & 255); }
         public static Color Black { get { return Rgb(0x000000); } }
@@ -276,31 +270,26 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public abstract class Texture : IDisposable
     {
-        public GraphicsDevice GraphicsDevice { get; protected set; }
         public virtual void Dispose() { }
     }
 
     public class Texture2D : Texture
     {
-        private Array data;
-
         public Texture2D(GraphicsDevice graphicsDevice, int width, int height, int numberLevels,
             TextureUsage usage, SurfaceFormat format)
         {
-            GraphicsDevice = graphicsDevice; Width = width; Height = height; Format = format;
+            Width = width; Height = height;
         }
 
         public int Width { get; }
         public int Height { get; }
-        public SurfaceFormat Format { get; }
 
-        /// <summary>Keeps a copy; the array must hold exactly Width * Height elements.</summary>
+        /// <summary>Draws nothing; the array must hold exactly Width * Height elements.</summary>
         public void SetData<T>(T[] data) where T : struct
         {
             if (data == null) throw new ArgumentNullException(nameof(data));
             if (data.Length != Width * Height)
-                throw new ArgumentException("The size of the data passed in is too large or too small for this resource.");
-            this.data = (T[])data.Clone();
+                throw new ArgumentException($"SetData needs {Width * Height} elements for a {Width}x{Height} texture, not {data.Length}.");
         }
     }
 

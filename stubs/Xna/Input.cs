@@ -8,11 +8,10 @@ namespace Microsoft.Xna.Framework.Input
 {
     public enum Keys
     {
-        None = 0, Back = 8, Tab = 9, Enter = 13, Escape = 27, Space = 32,
+        None = 0, Tab = 9, Enter = 13, Escape = 27, Space = 32,
         Left = 37, Up = 38, Right = 39, Down = 40, Delete = 46,
-        D0 = 48, D1, D2, D3, D4, D5, D6, D7, D8, D9,
-        A = 65, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        LeftShift = 160, RightShift, LeftControl, RightControl, LeftAlt, RightAlt,
+        A = 65, D = 68, L = 76, N = 78, S = 83, W = 87,
+        LeftShift = 160, RightShift, LeftControl, RightControl, LeftAlt,
         OemPlus = 187, OemMinus = 189
     }
 
@@ -21,8 +20,8 @@ namespace Microsoft.Xna.Framework.Input
     [Flags]
     public enum Buttons
     {
-        DPadUp = 1, DPadDown = 2, DPadLeft = 4, DPadRight = 8, Start = 16, Back = 32,
-        LeftStick = 64, RightStick = 128, LeftShoulder = 256, RightShoulder = 512,
+        DPadUp = 1, DPadDown = 2, DPadLeft = 4, DPadRight = 8, Start = 16,
+        LeftShoulder = 256, RightShoulder = 512,
         A = 4096, B = 8192, X = 16384, Y = 32768, RightTrigger = 4194304, LeftTrigger = 8388608
     }
 
@@ -32,7 +31,6 @@ namespace Microsoft.Xna.Framework.Input
         public KeyboardState(params Keys[] keys) { this.keys = keys == null ? null : keys.Distinct().ToArray(); }
         public bool IsKeyDown(Keys key) { return keys != null && Array.IndexOf(keys, key) >= 0; }
         public bool IsKeyUp(Keys key) { return !IsKeyDown(key); }
-        public Keys[] GetPressedKeys() { return keys == null ? new Keys[0] : (Keys[])keys.Clone(); }
     }
 
     /// <summary>
@@ -69,8 +67,6 @@ namespace Microsoft.Xna.Framework.Input
             Keys key = Keys.None;
             if (k >= ConsoleKey.A && k <= ConsoleKey.Z) key = (Keys)k;
             else if (c >= 'a' && c <= 'z' || c >= 'A' && c <= 'Z') key = (Keys)char.ToUpperInvariant(c);
-            else if (c >= '0' && c <= '9') key = Keys.D0 + (c - '0');
-            else if (k >= ConsoleKey.D0 && k <= ConsoleKey.D9) key = (Keys)k;
             else if (c == '-') key = Keys.OemMinus;
             else if (c == '+' || c == '=') key = Keys.OemPlus;
             else switch (k)
@@ -84,7 +80,6 @@ namespace Microsoft.Xna.Framework.Input
                 case ConsoleKey.Tab: key = Keys.Tab; break;
                 case ConsoleKey.Spacebar: key = Keys.Space; break;
                 case ConsoleKey.Delete: key = Keys.Delete; break;
-                case ConsoleKey.Backspace: key = Keys.Back; break;
             }
             if (key == Keys.None) return;
             keys.Add(key);
@@ -98,15 +93,7 @@ namespace Microsoft.Xna.Framework.Input
     {
         private readonly Buttons buttons;
         internal GamePadButtons(Buttons buttons) { this.buttons = buttons; }
-        private ButtonState Get(Buttons b) { return (buttons & b) != 0 ? ButtonState.Pressed : ButtonState.Released; }
-        public ButtonState A { get { return Get(Buttons.A); } }
-        public ButtonState B { get { return Get(Buttons.B); } }
-        public ButtonState X { get { return Get(Buttons.X); } }
-        public ButtonState Y { get { return Get(Buttons.Y); } }
-        public ButtonState Start { get { return Get(Buttons.Start); } }
-        public ButtonState Back { get { return Get(Buttons.Back); } }
-        public ButtonState LeftShoulder { get { return Get(Buttons.LeftShoulder); } }
-        public ButtonState RightShoulder { get { return Get(Buttons.RightShoulder); } }
+        public ButtonState Start { get { return (buttons & Buttons.Start) != 0 ? ButtonState.Pressed : ButtonState.Released; } }
     }
 
     public struct GamePadDPad
@@ -127,13 +114,6 @@ namespace Microsoft.Xna.Framework.Input
         public Vector2 Right { get; }
     }
 
-    public struct GamePadTriggers
-    {
-        internal GamePadTriggers(float left, float right) { Left = left; Right = right; }
-        public float Left { get; }
-        public float Right { get; }
-    }
-
     public struct GamePadState
     {
         private readonly Buttons buttons;
@@ -146,7 +126,6 @@ namespace Microsoft.Xna.Framework.Input
             if (leftTrigger > 0.5f) this.buttons |= Input.Buttons.LeftTrigger;
             if (rightTrigger > 0.5f) this.buttons |= Input.Buttons.RightTrigger;
             ThumbSticks = new GamePadThumbSticks(leftThumbStick, rightThumbStick);
-            Triggers = new GamePadTriggers(leftTrigger, rightTrigger);
             IsConnected = true;
         }
 
@@ -154,7 +133,6 @@ namespace Microsoft.Xna.Framework.Input
         public GamePadButtons Buttons { get { return new GamePadButtons(buttons); } }
         public GamePadDPad DPad { get { return new GamePadDPad(buttons); } }
         public GamePadThumbSticks ThumbSticks { get; }
-        public GamePadTriggers Triggers { get; }
         public bool IsButtonDown(Buttons button) { return (buttons & button) == button; }
         public bool IsButtonUp(Buttons button) { return !IsButtonDown(button); }
     }

@@ -11,41 +11,18 @@ namespace Microsoft.Xna.Framework
         public const float Pi = (float)Math.PI;
         public const float TwoPi = (float)(Math.PI * 2);
         public const float PiOver2 = (float)(Math.PI / 2);
-        public const float PiOver4 = (float)(Math.PI / 4);
         public static float ToRadians(float degrees) { return (float)(degrees * Math.PI / 180); }
-        public static float ToDegrees(float radians) { return (float)(radians * 180 / Math.PI); }
         public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
         public static float Lerp(float a, float b, float amount) { return a + (b - a) * amount; }
     }
 
-    public struct Vector2 : IEquatable<Vector2>
+    public struct Vector2
     {
         public float X, Y;
         public Vector2(float x, float y) { X = x; Y = y; }
-        public Vector2(float value) { X = Y = value; }
         public static Vector2 Zero { get { return new Vector2(); } }
-        public static Vector2 One { get { return new Vector2(1); } }
-        public static Vector2 UnitX { get { return new Vector2(1, 0); } }
-        public static Vector2 UnitY { get { return new Vector2(0, 1); } }
-        public float Length() { return (float)Math.Sqrt(X * X + Y * Y); }
-        public void Normalize() { this = Normalize(this); }
-        public static Vector2 Normalize(Vector2 v) { float l = v.Length(); return l == 0 ? v : v / l; }
-        public static float Dot(Vector2 a, Vector2 b) { return a.X * b.X + a.Y * b.Y; }
-        public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { return a + (b - a) * t; }
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.X + b.X, a.Y + b.Y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.X - b.X, a.Y - b.Y); }
-        public static Vector2 operator -(Vector2 a) { return new Vector2(-a.X, -a.Y); }
-        public static Vector2 operator *(Vector2 a, Vector2 b) { return new Vector2(a.X * b.X, a.Y * b.Y); }
-        public static Vector2 operator *(Vector2 a, float s) { return new Vector2(a.X * s, a.Y * s); }
-        public static Vector2 operator *(float s, Vector2 a) { return a * s; }
-        public static Vector2 operator /(Vector2 a, Vector2 b) { return new Vector2(a.X / b.X, a.Y / b.Y); }
-        public static Vector2 operator /(Vector2 a, float s) { return new Vector2(a.X / s, a.Y / s); }
-        public static bool operator ==(Vector2 a, Vector2 b) { return a.X == b.X && a.Y == b.Y; }
-        public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
-        public bool Equals(Vector2 other) { return this == other; }
-        public override bool Equals(object obj) { return obj is Vector2 v && this == v; }
-        public override int GetHashCode() { return HashCode.Combine(X, Y); }
-        public override string ToString() { return "{X:" + X + " Y:" + Y + "}"; }
     }
 
     public struct Vector3 : IEquatable<Vector3>
@@ -56,12 +33,8 @@ namespace Microsoft.Xna.Framework
         public Vector3(Vector2 v, float z) { X = v.X; Y = v.Y; Z = z; }
         public static Vector3 Zero { get { return new Vector3(); } }
         public static Vector3 One { get { return new Vector3(1); } }
-        public static Vector3 UnitX { get { return new Vector3(1, 0, 0); } }
-        public static Vector3 UnitY { get { return new Vector3(0, 1, 0); } }
-        public static Vector3 UnitZ { get { return new Vector3(0, 0, 1); } }
         public static Vector3 Up { get { return new Vector3(0, 1, 0); } }
         public float Length() { return (float)Math.Sqrt(X * X + Y * Y + Z * Z); }
-        public void Normalize() { this = Normalize(this); }
         public static Vector3 Normalize(Vector3 v) { float l = v.Length(); return l == 0 ? v : v / l; }
         public static float Dot(Vector3 a, Vector3 b) { return a.X * b.X + a.Y * b.Y + a.Z * b.Z; }
         public static Vector3 Cross(Vector3 a, Vector3 b)
@@ -79,40 +52,23 @@ namespace Microsoft.Xna.Framework
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.X + b.X, a.Y + b.Y, a.Z + b.Z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.X - b.X, a.Y - b.Y, a.Z - b.Z); }
         public static Vector3 operator -(Vector3 a) { return new Vector3(-a.X, -a.Y, -a.Z); }
-        public static Vector3 operator *(Vector3 a, Vector3 b) { return new Vector3(a.X * b.X, a.Y * b.Y, a.Z * b.Z); }
         public static Vector3 operator *(Vector3 a, float s) { return new Vector3(a.X * s, a.Y * s, a.Z * s); }
-        public static Vector3 operator *(float s, Vector3 a) { return a * s; }
-        public static Vector3 operator /(Vector3 a, Vector3 b) { return new Vector3(a.X / b.X, a.Y / b.Y, a.Z / b.Z); }
         public static Vector3 operator /(Vector3 a, float s) { return new Vector3(a.X / s, a.Y / s, a.Z / s); }
         public static bool operator ==(Vector3 a, Vector3 b) { return a.X == b.X && a.Y == b.Y && a.Z == b.Z; }
         public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
         public bool Equals(Vector3 other) { return this == other; }
-        public override bool Equals(object obj) { return obj is Vector3 v && this == v; }
         public override int GetHashCode() { return HashCode.Combine(X, Y, Z); }
         public override string ToString() { return "{X:" + X + " Y:" + Y + " Z:" + Z + "}"; }
     }
 
-    public struct Vector4 : IEquatable<Vector4>
+    public struct Vector4
     {
         public float X, Y, Z, W;
         public Vector4(float x, float y, float z, float w) { X = x; Y = y; Z = z; W = w; }
         public Vector4(Vector3 v, float w) { X = v.X; Y = v.Y; Z = v.Z; W = w; }
-        public static Vector4 Zero { get { return new Vector4(); } }
-        public static Vector4 operator +(Vector4 a, Vector4 b) { return new Vector4(a.X + b.X, a.Y + b.Y, a.Z + b.Z, a.W + b.W); }
-        public static Vector4 operator -(Vector4 a, Vector4 b) { return new Vector4(a.X - b.X, a.Y - b.Y, a.Z - b.Z, a.W - b.W); }
-        public static Vector4 operator -(Vector4 a) { return new Vector4(-a.X, -a.Y, -a.Z, -a.W); }
-        public static Vector4 operator *(Vector4 a, float s) { return new Vector4(a.X * s, a.Y * s, a.Z * s, a.W * s); }
-        public static Vector4 operator *(float s, Vector4 a) { return a * s; }
-        public static Vector4 operator /(Vector4 a, float s) { return new Vector4(a.X / s, a.Y / s, a.Z / s, a.W / s); }
-        public static bool operator ==(Vector4 a, Vector4 b) { return a.X == b.X && a.Y == b.Y && a.Z == b.Z && a.W == b.W; }
-        public static bool operator !=(Vector4 a, Vector4 b) { return !(a == b); }
-        public bool Equals(Vector4 other) { return this == other; }
-        public override bool Equals(object obj) { return obj is Vector4 v && this == v; }
-        public override int GetHashCode() { return HashCode.Combine(X, Y, Z, W); }
-        public override string ToString() { return "{X:" + X + " Y:" + Y + " Z:" + Z + " W:" + W + "}"; }
     }
 
-    public struct Matrix : IEquatable<Matrix>
+    public struct Matrix
     {
         public float M11, M12, M13, M14, M21, M22, M23, M24, M31, M32, M33, M34, M41, M42, M43, M44;
 
@@ -208,18 +164,6 @@ namespace Microsoft.Xna.Framework
             return FromArray(r);
         }
 
-        public static bool operator ==(Matrix a, Matrix b) { return a.Equals(b); }
-        public static bool operator !=(Matrix a, Matrix b) { return !a.Equals(b); }
-        public bool Equals(Matrix other) { return ((ReadOnlySpan<float>)ToArray()).SequenceEqual(other.ToArray()); }
-        public override bool Equals(object obj) { return obj is Matrix m && Equals(m); }
-        public override int GetHashCode()
-        {
-            var h = new HashCode();
-            foreach (float f in ToArray()) h.Add(f);
-            return h.ToHashCode();
-        }
-        public override string ToString() { return "{" + string.Join(" ", ToArray()) + "}"; }
-
         private float[] ToArray()
         {
             return new[] { M11, M12, M13, M14, M21, M22, M23, M24, M31, M32, M33, M34, M41, M42, M43, M44 };
@@ -230,32 +174,18 @@ namespace Microsoft.Xna.Framework
         }
     }
 
-    public struct Point : IEquatable<Point>
+    public struct Point
     {
         public int X, Y;
         public Point(int x, int y) { X = x; Y = y; }
-        public static bool operator ==(Point a, Point b) { return a.X == b.X && a.Y == b.Y; }
-        public static bool operator !=(Point a, Point b) { return !(a == b); }
-        public bool Equals(Point other) { return this == other; }
-        public override bool Equals(object obj) { return obj is Point p && this == p; }
-        public override int GetHashCode() { return HashCode.Combine(X, Y); }
-        public override string ToString() { return "{X:" + X + " Y:" + Y + "}"; }
     }
 
-    public struct Rectangle : IEquatable<Rectangle>
+    public struct Rectangle
     {
         public int X, Y, Width, Height;
         public Rectangle(int x, int y, int width, int height) { X = x; Y = y; Width = width; Height = height; }
-        public int Left { get { return X; } }
         public int Right { get { return X + Width; } }
-        public int Top { get { return Y; } }
         public int Bottom { get { return Y + Height; } }
         public Point Location { get { return new Point(X, Y); } set { X = value.X; Y = value.Y; } }
-        public static bool operator ==(Rectangle a, Rectangle b) { return a.X == b.X && a.Y == b.Y && a.Width == b.Width && a.Height == b.Height; }
-        public static bool operator !=(Rectangle a, Rectangle b) { return !(a == b); }
-        public bool Equals(Rectangle other) { return this == other; }
-        public override bool Equals(object obj) { return obj is Rectangle r && this == r; }
-        public override int GetHashCode() { return HashCode.Combine(X, Y, Width, Height); }
-        public override string ToString() { return "{X:" + X + " Y:" + Y + " Width:" + Width + " Height:" + Height + "}"; }
     }
 }

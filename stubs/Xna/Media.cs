@@ -4,7 +4,7 @@ using System;
 
 namespace Microsoft.Xna.Framework.Media
 {
-    public enum MediaState { Stopped, Playing, Paused }
+    public enum MediaState { Stopped, Playing }
 
     public sealed class Song : IDisposable
     {

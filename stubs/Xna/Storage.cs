@@ -20,14 +20,13 @@ namespace Microsoft.Xna.Framework.Storage
         /// <summary>Creates the folder RootPath/titleName if needed.</summary>
         public StorageContainer OpenContainer(string titleName)
         {
-            return new StorageContainer(titleName, Directory.CreateDirectory(Path.Combine(RootPath, titleName)).FullName);
+            return new StorageContainer(Directory.CreateDirectory(Path.Combine(RootPath, titleName)).FullName);
         }
     }
 
     public sealed class StorageContainer : IDisposable
     {
-        internal StorageContainer(string titleName, string path) { TitleName = titleName; Path = path; }
-        public string TitleName { get; }
+        internal StorageContainer(string path) { Path = path; }
         public string Path { get; }
         public void Dispose() { }
     }
