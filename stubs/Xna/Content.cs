@@ -24,14 +24,9 @@ namespace Microsoft.Xna.Framework.Content
     {
         private readonly Dictionary<string, object> loaded = new Dictionary<string, object>();
 
-        internal ContentManager(IServiceProvider serviceProvider) : this(serviceProvider, "") { }
-        public ContentManager(IServiceProvider serviceProvider, string rootDirectory)
-        {
-            ServiceProvider = serviceProvider;
-            RootDirectory = rootDirectory;
-        }
+        /// <summary>No asset needs a service, so the provider is not kept.</summary>
+        public ContentManager(IServiceProvider serviceProvider, string rootDirectory) { RootDirectory = rootDirectory; }
 
-        private IServiceProvider ServiceProvider { get; }
         /// <summary>A relative root is taken from AppContext.BaseDirectory.</summary>
         public string RootDirectory { get; set; }
 
@@ -63,11 +58,6 @@ namespace Microsoft.Xna.Framework.Content
         }
 
         private string Root { get { return Path.Combine(AppContext.BaseDirectory, RootDirectory ?? ""); } }
-
-        private GraphicsDevice Device
-        {
-            get { return (ServiceProvider?.GetService(typeof(GraphicsDeviceManager)) as GraphicsDeviceManager)?.GraphicsDevice; }
-        }
 
         private string Find(string assetName, Type type)
         {
@@ -109,7 +99,7 @@ namespace Microsoft.Xna.Framework.Content
                     throw new ContentLoadException($"\"{file}\" is not a PNG file.");
             int width = head[16] << 24 | head[17] << 16 | head[18] << 8 | head[19];
             int height = head[20] << 24 | head[21] << 16 | head[22] << 8 | head[23];
-            return new Texture2D(Device, width, height, 1, TextureUsage.None, SurfaceFormat.Color);
+            return new Texture2D(null, width, height, 1, TextureUsage.None, SurfaceFormat.Color);
         }
 
         /// <summary>An XNA FontDescription: only Size is read.</summary>
@@ -122,7 +112,7 @@ namespace Microsoft.Xna.Framework.Content
 
         /// <summary>
         /// Parameters are the top-level uniform declarations (not static, struct or sampler);
-        /// techniques and their passes are found by name.
+        /// techniques and their passes are counted.
         /// </summary>
         private Effect ReadEffect(string file)
         {
@@ -142,7 +132,7 @@ namespace Microsoft.Xna.Framework.Content
                     string head = statement.ToString().Trim();
                     if (head.StartsWith("technique"))
                     {
-                        var passes = Regex.Matches(src.Substring(body, i - body), @"\bpass\s+(\w+)")
+                        var passes = Regex.Matches(src.Substring(body, i - body), @"\bpass\s+\w+")
                             .Select(m => new EffectPass()).ToList();
                         techniques.Add(new EffectTechnique(passes));
                         statement.Clear();

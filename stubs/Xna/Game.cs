@@ -1,7 +1,6 @@
 // Stand-in for XNA Game Studio 3.1 (Windows/DirectX/Xbox Live, not available here), written only
 // from how the game calls it. The loop runs at a fixed 60 Hz and prints each changed frame's text.
 using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Linq;
@@ -24,11 +23,10 @@ namespace Microsoft.Xna.Framework
         public TimeSpan ElapsedGameTime { get; }
     }
 
+    /// <summary>Holds no services: nothing in the game asks for one.</summary>
     public sealed class GameServiceContainer : IServiceProvider
     {
-        private readonly Dictionary<Type, object> services = new Dictionary<Type, object>();
-        internal void AddService(Type type, object provider) { services[type] = provider; }
-        public object GetService(Type type) { return services.TryGetValue(type, out object s) ? s : null; }
+        public object GetService(Type type) { return null; }
     }
 
     public class GameComponent
@@ -78,7 +76,6 @@ namespace Microsoft.Xna.Framework
         public GraphicsDeviceManager(Game game)
         {
             game.GraphicsManager = this;
-            game.Services.AddService(typeof(GraphicsDeviceManager), this);
         }
 
         public int PreferredBackBufferWidth { get; set; } = 800;
@@ -117,14 +114,12 @@ namespace Microsoft.Xna.Framework
 
         public Game()
         {
-            Services = new GameServiceContainer();
             Components = new GameComponentCollection();
-            Content = new ContentManager(Services);
+            Content = new ContentManager(null, "");
         }
 
         internal GraphicsDeviceManager GraphicsManager { get; set; }
         public GameComponentCollection Components { get; }
-        internal GameServiceContainer Services { get; }
         public ContentManager Content { get; set; }
         public GraphicsDevice GraphicsDevice { get { return GraphicsManager?.GraphicsDevice; } }
         public bool IsActive { get { return true; } }
