@@ -89,7 +89,7 @@ namespace QbTron3D
                 for (var y = 0; y < height; y++)
                 {
                     var pixel = CalculatePixel(x, y);
-                    plasma[cnt++] = pixel % 255;
+                    plasma[cnt++] = (pixel + LastShift) % 255;
                     pixels[x, y] = pixel;
                 }
             }
@@ -108,8 +108,8 @@ namespace QbTron3D
         }
 
         /// <summary>
-        /// Each column writes height entries and then skips width, so column x lands at x * height
-        /// only when width equals height.
+        /// Each even column writes height entries and then skips the odd column's height, so
+        /// column x lands at x * height.
         /// </summary>
         public static void GeneratePlasmaEvenLines()
         {
@@ -121,17 +121,16 @@ namespace QbTron3D
                     var pixel = GetPixel(x, y);
                     plasma[cnt++] = pixel % 255;
                 }
-                cnt += width;
+                cnt += height;
             }
         }
 
         /// <summary>
-        /// Each odd column writes height entries and then skips height, so it lands at x * height
-        /// only when width equals height.
+        /// Each odd column writes height entries and then skips height, so it lands at x * height.
         /// </summary>
         public static void GeneratePlasmaOddLines()
         {
-            var cnt = width; //we start with a skip to make it different from even lines 
+            var cnt = height; //we start with a skip to make it different from even lines 
             for (var x = 1; x < width; x += 2)
             {
                 for (var y = 0; y < height; y++)
@@ -160,7 +159,6 @@ namespace QbTron3D
                     128 + param5 / 4 * Math.Sin(Math.Sqrt((x - point) * (x - point) + (y - point2) * (y - point2)) / 9) +
                     128 + param6 / 4 * Math.Sin(Math.Sqrt(x * x + y * y) / 9)) / 4;
 
-            color += LastShift;
             return color;
         }
 
@@ -397,7 +395,7 @@ namespace QbTron3D
             {
                 for (var x = 0; x < width; x++)
                 {
-                    colors[x * width + y] = palette[data[x * width + y]];
+                    colors[x * height + y] = palette[data[x * height + y]];
                 }
             }
             return colors;

@@ -1,12 +1,16 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Common;
 using Common.Options;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 using QbTron3D.GameStates;
+using QbTron3D.Moves;
+using QbTron3D.Panels;
 using Xunit;
 using Cube = Common.DefaultGameObject;
 
@@ -119,8 +123,59 @@ namespace QbTron3D.Tests
                 Assert.Equal(2, Level(play).ID);
                 Assert.Equal(20000, GameHarness.Get<int>(play, "score"));
                 Assert.Equal(BaseOptions.Difficulty.Medium, MainOptions.Instance["Difficulty"].Value);
+                Assert.Equal(BaseOptions.Difficulty.Medium, GameHarness.Get<BaseOptions.Difficulty>(Level(play), "difficulty"));
                 Assert.Contains("5x4x11", GraphicsDevice.ScreenText);
             }
+        }
+
+        [Fact]
+        public void PieceSlidesInOnItsOwnOnceTheLevelsWaitIsOver()
+        {
+            using (var harness = new GameHarness())
+            {
+                PlayState play = harness.ToPlay();
+                harness.RunUntil(() => GameHarness.Get<IMove>(play, "currentMove").IsComplete);
+                // Level 1 waits 2000 ms between slides.
+                foreach (double seconds in new[] { 1.5, 2.1 })
+                {
+                    DateTime lastMoved = DateTime.Now.AddSeconds(-seconds);
+                    GameHarness.Set(play, "lastMoved", lastMoved);
+                    harness.Game.RunOneFrame();
+                    Assert.Equal(seconds > 2, GameHarness.Get<DateTime>(play, "lastMoved") != lastMoved);
+                }
+                Assert.IsType<Slide>(GameHarness.Get<IMove>(play, "currentMove"));
+            }
+        }
+
+        [Fact]
+        public void PanelScoreCountsUpToTheScoreAndStopsThere()
+        {
+            using (var harness = new GameHarness())
+            {
+                harness.Game.RunOneFrame();
+                var panel = new RightPanel(GameHarness.Get<GraphicsDeviceManager>(harness.Game, "graphics"), harness.Game.Content);
+                // A rise under 50, then one of 175, which steps by 3.
+                foreach (int score in new[] { 30, 205 })
+                {
+                    for (int i = 0; i < 100; i++) panel.Score = score;
+                    Assert.Equal(score, GameHarness.Get<int>(panel, "oldScore"));
+                }
+            }
+        }
+
+        [Fact]
+        public void PlasmaOfAnyShapeIsLaidOutColumnByColumn()
+        {
+            PlasmaGenerator.Init(2, 3);
+            var pixels = (uint[,])typeof(PlasmaGenerator).GetField("pixels", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            uint[] plasma = PlasmaGenerator.Generate();
+            uint[] colors = PlasmaGenerator.GetColors(plasma);
+            for (int x = 0; x < 3; x++)
+                for (int y = 0; y < 2; y++)
+                {
+                    Assert.Equal((pixels[x, y] + PlasmaGenerator.LastShift) % 255, plasma[x * 2 + y]);
+                    Assert.Equal(PlasmaGenerator.palette[plasma[x * 2 + y]], colors[x * 2 + y]);
+                }
         }
 
         [Fact]

@@ -85,7 +85,7 @@ namespace QbTron3D.Tests
         }
 
         [Fact]
-        public void RandomMessagesCanPickEveryEntry()
+        public void RandomMessagesCanPickEveryEntryAndTauntsStartOverAfterTheLast()
         {
             using (var harness = new GameHarness())
             {
@@ -95,6 +95,11 @@ namespace QbTron3D.Tests
                 for (int i = 0; i < 200; i++)
                     seen.Add(GameHarness.Call(qbTron, "GetRandomMessage", new object[] { new[] { "a", "b" } }));
                 Assert.Equal(new HashSet<object> { "a", "b" }, seen);
+
+                qbTron.Load(harness.Game.Content);
+                var taunts = GameHarness.Get<string[]>(qbTron, "messages");
+                for (int i = 0; i < taunts.Length; i++) qbTron.Skip();
+                Assert.Equal(taunts[0], GameHarness.Get<IEnumerator<string>>(qbTron, "iterator").Current);
             }
         }
     }

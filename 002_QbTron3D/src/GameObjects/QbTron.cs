@@ -112,6 +112,10 @@ namespace QbTron3D.GameObjects
 		private int speechDelay = 50;
 		private int messageDelay = 900;
 
+		private readonly string[] messages = new string[Messages.Length];
+		private readonly string[] welcomeMessages = new string[WelcomeMessages.Length];
+		private readonly string[] computerWinMessages = new string[ComputerWinMessages.Length];
+
 		public Rectangle DisplayArea { set { displayArea = value; } }
 
 		private DateTime lastSpoken;
@@ -147,7 +151,12 @@ namespace QbTron3D.GameObjects
 		/// </summary>
 		public void Skip()
 		{
-			iterator.MoveNext();
+			// After the last taunt the enumerator starts over, so Current stays valid.
+			if (!iterator.MoveNext())
+			{
+				iterator.Reset();
+				iterator.MoveNext();
+			}
 		}
 
 		#region Initialization
@@ -159,20 +168,20 @@ namespace QbTron3D.GameObjects
 		{
 			// initialize messages			
 			Util.Shuffle(Messages);
-			// The arrays are static and are formatted in place. Once formatted, {0} no longer
-			// exists, so a later Load leaves them as they are, but it still shuffles them again.
+			// The static arrays are templates. Each Load formats them into this robot's own arrays,
+			// so the current player's name is used and every taunt is kept.
 			for (int i = 0; i < Messages.Length; i++)
 			{
-				Messages[i] = string.Format(Messages[i], BaseState.PlayerTagName);
+				messages[i] = string.Format(Messages[i], BaseState.PlayerTagName);
 			}
 			Util.Shuffle(WelcomeMessages);
 			for (int i = 0; i < WelcomeMessages.Length; i++)
 			{
-				WelcomeMessages[i] = string.Format(WelcomeMessages[i], BaseState.PlayerTagName);
+				welcomeMessages[i] = string.Format(WelcomeMessages[i], BaseState.PlayerTagName);
 			}
 			for (int i = 0; i < ComputerWinMessages.Length; i++)
 			{
-				ComputerWinMessages[i] = string.Format(ComputerWinMessages[i], BaseState.PlayerTagName);
+				computerWinMessages[i] = string.Format(ComputerWinMessages[i], BaseState.PlayerTagName);
 			}
 		}
 
@@ -181,12 +190,12 @@ namespace QbTron3D.GameObjects
 			InitMessages();		
 
 			Util.Shuffle(ComputerFailMessages);
-			Util.Shuffle(ComputerWinMessages);
+			Util.Shuffle(computerWinMessages);
 
 			// The first taunt is replaced by a welcome message, so the first drop always greets
 			// the player. The enumerator is primed so that Current is valid.
-			Messages[0] = WelcomeMessages[0];
-			iterator = ((IEnumerable<string>)Messages).GetEnumerator();
+			messages[0] = welcomeMessages[0];
+			iterator = ((IEnumerable<string>)messages).GetEnumerator();
 			iterator.MoveNext();
 
 			red = content.Load<Texture2D>("Textures\\red");
@@ -496,16 +505,13 @@ namespace QbTron3D.GameObjects
 		{
 			Rock();
 
-			// TimeSpan.Milliseconds is only the 0–999 component, not the total. messageDelay of
-			// 900 therefore works only within the same second, and a gap between 1000 and 1050 ms
-			// counts as under speechDelay.
 			TimeSpan time = new TimeSpan(DateTime.Now.Ticks - lastSpoken.Ticks);
 
 			if (spoken == message && string.Empty != spoken)
 			{
 				// After a full message has stayed visible for the delay, the robot leaves: it
 				// pulls up after a taunt, or fades out once the game has finished.
-				if (time.Milliseconds > messageDelay)
+				if (time.TotalMilliseconds > messageDelay)
 				{
 					spoken = string.Empty;
 					message = string.Empty;
@@ -521,11 +527,11 @@ namespace QbTron3D.GameObjects
 					}
 				}
 			}
-			else if (time.Milliseconds > speechDelay)
+			else if (time.TotalMilliseconds > speechDelay)
 			{
 				if (message == string.Empty)
 				{
-					string[] tmpMsgs = ComputerWinMessages;
+					string[] tmpMsgs = computerWinMessages;
 					switch (status)
 					{
 						case Status.Win:
@@ -534,10 +540,9 @@ namespace QbTron3D.GameObjects
 					}
 					if (status == Status.EndOfLevel)
 					{
-						// Taunts come in order, but the enumerator is never reset. After the last
-						// one, MoveNext returns false and Current is no longer a valid message.
+						// Taunts come in order, starting over after the last one.
 						message = iterator.Current;
-						iterator.MoveNext();
+						Skip();
 					}
 					else
 					{

@@ -226,9 +226,10 @@ namespace QbTron3D.GameStates
             leftPanel = new LeftPanel(graphics, content);
             var viewport = graphics.GraphicsDevice.Viewport;
 
-            // Starts to the right of the left panel. It covers the playfield behind the 3D scene.
+            // Starts to the right of the left panel and ends at the right panel, as QbTron's
+            // display area does. It covers the playfield behind the 3D scene.
             backRect = new Rectangle(leftPanel.X + leftPanel.Width, 0,
-                viewport.Width - rightPanel.Width + leftPanel.Width, viewport.Height);
+                viewport.Width - (leftPanel.X + leftPanel.Width + (-rightPanel.X + rightPanel.Width)), viewport.Height);
 
             background = new Texture2D(graphics.GraphicsDevice, 128, 128, 0,
                 TextureUsage.None, SurfaceFormat.Color);
@@ -236,8 +237,8 @@ namespace QbTron3D.GameStates
                         (BaseOptions.Difficulty) MainOptions.Instance["Difficulty"].Value;
             // Reads the first high-score entry, so the table must already hold at least one.
             rightPanel.HiScore = HiScore.Instance.entries[0].score;
-            // Must run before Resume, which walks forward from this level, and before InitLevel,
-            // which builds the stack from it.
+            // Must run before Resume, which replaces it with the saved game's chain, and before
+            // InitLevel, which builds the stack from it.
             currentLevel = LevelGenerator.GetLevels((BaseOptions.Difficulty) MainOptions.Instance["Difficulty"].Value);
             // Repeat is off so that each track ends and raises OnTrackStopped, which starts the
             // next one.
@@ -307,9 +308,10 @@ namespace QbTron3D.GameStates
             var gameSave = StorageProxy.LoadGame(BaseState.PlayerTagName, content);
             if (gameSave != null)
             {
-                // Restores the saved difficulty globally, so scoring and presence mode follow the
-                // saved game and not the menu setting.
+                // Restores the saved difficulty globally, so scoring, presence mode and the level
+                // chain follow the saved game and not the menu setting.
                 MainOptions.Instance["Difficulty"].Value = gameSave.difficulty;
+                currentLevel = LevelGenerator.GetLevels(gameSave.difficulty);
                 // Walks the level chain from the first level. It relies on that chain having at
                 // least gameSave.level further levels.
                 for (int i = 0; i < gameSave.level; i++)
@@ -532,12 +534,10 @@ namespace QbTron3D.GameStates
                     GenerateNewDatum();
                 }
 
-                // Time since the last auto-slide. Only its Seconds and Milliseconds parts are used
-                // below.
-                var delta = new TimeSpan(DateTime.Now.Ticks - lastMoved.Ticks);
-                // For 1.25 s this gives (1 + 1) * 250 = 500, which is compared with the level's
+                // Time since the last auto-slide, compared in whole milliseconds with the level's
                 // Wait.
-                if ((delta.Seconds + 1) * (delta.Milliseconds) > currentLevel.Wait)
+                var delta = new TimeSpan(DateTime.Now.Ticks - lastMoved.Ticks);
+                if (delta.TotalMilliseconds > currentLevel.Wait)
                 {
                     lastMoved = DateTime.Now;
                     // Uses the same speed as the player's "In" move.

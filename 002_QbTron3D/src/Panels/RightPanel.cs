@@ -78,9 +78,9 @@ namespace QbTron3D.Panels
                         oldScore = score;
                     }
                 }
-                // Increment displayed value
+                // Increment displayed value by at least 1, stopping at the real score
                 else if (oldScore < score)
-                    oldScore += scoreInc;
+                    oldScore = Math.Min(oldScore + Math.Max(scoreInc, 1), score);
                 // The step is worked out only while the display has caught up. For example, going
                 // from 1000 to 1500 gives a step of 10, so the count takes 50 sets.
                 if (score == oldScore)
