@@ -34,6 +34,7 @@ namespace Common
 		private Vector3 previousOrientation = new Vector3(-1, -1, -1);
 		private Vector3 previousRotation = new Vector3(-1, -1, -1);
 		private RotationEx previousRotationEx = new RotationEx(new Vector3(-1, -1, -1), new Vector3(-1, -1, -1));
+		private float previousScale = -1;
 		private Matrix transform = Matrix.Identity;
 
 		public bool live = true;
@@ -51,12 +52,12 @@ namespace Common
 		{
 			get
 			{
-				// Only these four fields are compared. A change to scale alone is picked up once
-				// one of them changes.
+				// The matrix is rebuilt when any of these five fields has changed.
 				if (!previousPosition.Equals(position) || 
 					!previousOrientation.Equals(orientation) ||
 					!previousRotation.Equals(rotation) ||
-					!previousRotationEx.Equals(rotationEx))
+					!previousRotationEx.Equals(rotationEx) ||
+					previousScale != scale)
 				{
 					// Translating by fin, rotating, then translating back makes rotationEx spin
 					// the model about an offset pivot.
@@ -82,6 +83,7 @@ namespace Common
 					previousOrientation = orientation;
 					previousRotation = rotation;
 					previousRotationEx = rotationEx;
+					previousScale = scale;
 				}
 				
 				return transform;

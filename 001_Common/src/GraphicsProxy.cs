@@ -270,8 +270,9 @@ namespace Common
             bloomatic.Parameters["hirange"].SetValue(HiRange);
             bloomatic.Begin();
             // SaveState restores the render states when the batch ends. SpriteBlendMode.None makes
-            // the shader output replace the cleared target rather than blend with it.
-            sprite.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            // the shader output replace the cleared target rather than blend with it. Immediate
+            // draws each sprite at once, while the bloom pass is on.
+            sprite.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.SaveState);
             EffectPass pass = bloomatic.CurrentTechnique.Passes[0];
             pass.Begin();
             // The region of the rendered scene is scaled down into the 256x256 bloom target. When
@@ -595,15 +596,22 @@ namespace Common
                             effect.Parameters["matWorldViewProj"].SetValue(gameObject.Transform * scene.Camera.ViewMatrix * scene.Camera.ProjectionMatrix);
                             effect.Parameters["matInverseWorld"].SetValue(Matrix.Invert(gameObject.Transform));
                             effect.Parameters["vDiffuseColor"].SetValue(gameObject.color.ToVector4());
-                            // ColorMap is only assigned for textured objects. An untextured object
-                            // keeps whatever texture the previous object left in the shader.
+                            // ColorMap is cleared for an untextured object, or it would keep the
+                            // texture the previous object left in the shader.
                             if (gameObject.texture != null)
                             {
                                 effect.Parameters["ColorMap"].SetValue(gameObject.texture);
                             }
+                            else
+                            {
+                                effect.Parameters["ColorMap"].SetValue((Texture)null);
+                            }
+                            // Parameters set inside a pass reach the device only when committed.
+                            effect.CommitChanges();
 
                             // The mesh parts are submitted by hand instead of with mesh.Draw,
                             // which would use the model's own effects rather than this shader.
+                            graphics.GraphicsDevice.VertexDeclaration = meshPart.VertexDeclaration;
                             graphics.GraphicsDevice.Vertices[0].SetSource(mesh.VertexBuffer, meshPart.StreamOffset, meshPart.VertexStride);
                             graphics.GraphicsDevice.Indices = mesh.IndexBuffer;
                             // The minimum vertex index is 0, and the base vertex shifts the part's

@@ -84,6 +84,8 @@ namespace Common
 			if (result != null && result.IsCompleted)
 			{
 				device = Guide.EndShowStorageDeviceSelector(result);
+				// A cancelled selector gives no device; Initialize may then ask again.
+				showed = device != null;
 				FireEvent();
 			}
 			else
@@ -113,11 +115,12 @@ namespace Common
 					device.OpenContainer(StorageName);
 				
 
-				string filePath = Path.Combine(container.Path, fileName);
-				FileStream output = File.Create(filePath);
+				FileStream output = null;
 
 				try
 				{
+					string filePath = Path.Combine(container.Path, fileName);
+					output = File.Create(filePath);
 					XmlSerializer serializer =
 						new XmlSerializer(obj.GetType());
 
@@ -125,7 +128,8 @@ namespace Common
 				}
 				finally
 				{
-					output.Close();
+					if (output != null)
+						output.Close();
 					container.Dispose();
 				}
 			}

@@ -77,6 +77,7 @@ namespace Microsoft.Xna.Framework.Graphics
         }
         public void Begin() { }
         public void Begin(SaveStateMode saveStateMode) { }
+        public void CommitChanges() { }
         public void End() { }
     }
 
@@ -98,6 +99,7 @@ namespace Microsoft.Xna.Framework.Graphics
     public sealed class ModelMeshPart
     {
         internal ModelMeshPart() { }
+        public VertexDeclaration VertexDeclaration { get; } = new VertexDeclaration(null, new VertexElement[0]);
         public int StreamOffset { get { return 0; } }
         public int VertexStride { get { return 0; } }
         public int BaseVertex { get { return 0; } }

@@ -19,7 +19,7 @@ namespace Microsoft.Xna.Framework.Graphics
     public enum CompareFunction { LessEqual }
     public enum PrimitiveType { PointList, TriangleList }
     public enum SpriteBlendMode { None, AlphaBlend, Additive }
-    public enum SpriteSortMode { Deferred }
+    public enum SpriteSortMode { Deferred, Immediate }
     public enum SaveStateMode { SaveState }
     [Flags] public enum SpriteEffects { None = 0, FlipHorizontally = 1 }
 

@@ -50,6 +50,7 @@ namespace Common.GameStates {
         public override bool IsComplete { get { return color.A > 253; } }
 
         public override void LoadContent() {
+            spriteBatch.Dispose();
             spriteBatch = new SpriteBatch(graphics.GraphicsDevice);
 
             scene = new DefaultScene(graphics);
@@ -92,6 +93,7 @@ namespace Common.GameStates {
         }
 
         public override void UnloadContent() {
+            spriteBatch.Dispose();
             content.Unload();
         }
 
