@@ -226,8 +226,8 @@ namespace QbTron3D.GameStates
             leftPanel = new LeftPanel(graphics, content);
             var viewport = graphics.GraphicsDevice.Viewport;
 
-            // Starts to the right of the left panel and ends at the right panel, as QbTron's
-            // display area does. It covers the playfield behind the 3D scene.
+            // Starts to the right of the left panel and ends at the right panel. It covers the
+            // playfield behind the 3D scene and is QbTron's display area too.
             backRect = new Rectangle(leftPanel.X + leftPanel.Width, 0,
                 viewport.Width - (leftPanel.X + leftPanel.Width + (-rightPanel.X + rightPanel.Width)), viewport.Height);
 
@@ -268,9 +268,7 @@ namespace QbTron3D.GameStates
             controlsDlg.ClosedEvent += controlsDlg_ClosedEvent;
 
             qbTron.Load(content);
-            qbTron.DisplayArea = new Rectangle(leftPanel.X + leftPanel.Width, 0,
-                viewport.Width - (leftPanel.X + leftPanel.Width + (-rightPanel.X + rightPanel.Width)),
-                viewport.Height);
+            qbTron.DisplayArea = backRect;
             // Resume must run before InitLevel so the stack is built for the restored level, not
             // the first one.
             if (resume)
@@ -534,8 +532,7 @@ namespace QbTron3D.GameStates
                     GenerateNewDatum();
                 }
 
-                // Time since the last auto-slide, compared in whole milliseconds with the level's
-                // Wait.
+                // Time since the last auto-slide, compared in milliseconds with the level's Wait.
                 var delta = new TimeSpan(DateTime.Now.Ticks - lastMoved.Ticks);
                 if (delta.TotalMilliseconds > currentLevel.Wait)
                 {
