@@ -18,36 +18,36 @@ namespace QbTron3D
         {
             // The arguments are id, difficulty, width, height, depth, wait and datum count. Level
             // 1 is a 5x5x11 stack with a 2000 wait and 100 datums.
-            Level level1 = new Level(1, difficulty, 5, 5, 11, 2000, MaxDatums);
-            Level returnLevel = level1;
-            Level level2 = new Level(2, difficulty, 5, 4, 11, 1750, MaxDatums - 10);
-            level1.NextLevel = level2;
-            level1 = level2;
-            level2 = new Level(3, difficulty, 4, 5, 11, 1500, MaxDatums - 20);
-            level1.NextLevel = level2;
-            level1 = level2;
-            level2 = new Level(4, difficulty, 4, 4, 10, 1450, MaxDatums - 30);
-            level1.NextLevel = level2;
-            level1 = level2;
-            level2 = new Level(5, difficulty, 5, 3, 10, 1350, MaxDatums - 40);
-            level1.NextLevel = level2;
-            level1 = level2;
-            level2 = new Level(6, difficulty, 3, 5, 9, 1250, MaxDatums - 50);
-            level1.NextLevel = level2;
-            level1 = level2;
-            level2 = new Level(7, difficulty, 3, 4, 9, 1200, MaxDatums - 60);
-            level1.NextLevel = level2;
-            level1 = level2;
-            level2 = new Level(8, difficulty, 4, 3, 9, 1150, MaxDatums - 65);
-            level1.NextLevel = level2;
-            level1 = level2;
-            level2 = new Level(9, difficulty, 3, 3, 9, 1100, MaxDatums - 70);
-            level1.NextLevel = level2;
-            level1 = level2;
+            Level first = new Level(1, difficulty, 5, 5, 11, 2000, MaxDatums);
+            Level previous = first;
+            Level level = new Level(2, difficulty, 5, 4, 11, 1750, MaxDatums - 10);
+            previous.NextLevel = level;
+            previous = level;
+            level = new Level(3, difficulty, 4, 5, 11, 1500, MaxDatums - 20);
+            previous.NextLevel = level;
+            previous = level;
+            level = new Level(4, difficulty, 4, 4, 10, 1450, MaxDatums - 30);
+            previous.NextLevel = level;
+            previous = level;
+            level = new Level(5, difficulty, 5, 3, 10, 1350, MaxDatums - 40);
+            previous.NextLevel = level;
+            previous = level;
+            level = new Level(6, difficulty, 3, 5, 9, 1250, MaxDatums - 50);
+            previous.NextLevel = level;
+            previous = level;
+            level = new Level(7, difficulty, 3, 4, 9, 1200, MaxDatums - 60);
+            previous.NextLevel = level;
+            previous = level;
+            level = new Level(8, difficulty, 4, 3, 9, 1150, MaxDatums - 65);
+            previous.NextLevel = level;
+            previous = level;
+            level = new Level(9, difficulty, 3, 3, 9, 1100, MaxDatums - 70);
+            previous.NextLevel = level;
+            previous = level;
             // Level 10 is the last; its NextLevel stays null.
-            level2 = new Level(10, difficulty, 3, 3, 8, 1050, MaxDatums - 75);
-            level1.NextLevel = level2;
-            return returnLevel;
+            level = new Level(10, difficulty, 3, 3, 8, 1050, MaxDatums - 75);
+            previous.NextLevel = level;
+            return first;
         }
     }
 }

@@ -151,12 +151,12 @@ namespace QbTron3D
         /// </summary>
         private static uint CalculatePixel(int x, int y)
         {
-            var point = (int)param6;
-            var point2 = (int)param5;
+            var centreX = (int)param6;
+            var centreY = (int)param5;
             var color = (uint)(
                     128 + param3 * Math.Sin(x / param1) + //wish I knew what these magic numbers are
                     128 + param4 * Math.Sin(y / param2) +
-                    128 + param5 / 4 * Math.Sin(Math.Sqrt((x - point) * (x - point) + (y - point2) * (y - point2)) / 9) +
+                    128 + param5 / 4 * Math.Sin(Math.Sqrt((x - centreX) * (x - centreX) + (y - centreY) * (y - centreY)) / 9) +
                     128 + param6 / 4 * Math.Sin(Math.Sqrt(x * x + y * y) / 9)) / 4;
 
             return color;

@@ -19,8 +19,8 @@ namespace QbTron3D
         internal readonly int height;
         internal readonly int depth;
         internal readonly Slice[] slices;
-        Texture2D nTile;
-        Texture2D hTile;
+        Texture2D plainTile;
+        Texture2D highlightTile;
 
         public Stack(int width, int height, int depth)
         {
@@ -44,8 +44,8 @@ namespace QbTron3D
 
             var bleft = -(width * GameConstants.CubeSize / 2) + GameConstants.CubeSize / 2;
             var bbottom = -(height * GameConstants.CubeSize / 2) + GameConstants.CubeSize / 2;
-            nTile = content.Load<Texture2D>("Textures\\tile");
-            hTile = content.Load<Texture2D>("Textures\\datum");
+            plainTile = content.Load<Texture2D>("Textures\\tile");
+            highlightTile = content.Load<Texture2D>("Textures\\datum");
 
             int h, w;
             GameObject go;
@@ -58,7 +58,7 @@ namespace QbTron3D
                     go = scene.Load("btile" + (width * h + w), "tile", content);
                     go.position.X = w * GameConstants.CubeSize + bleft;
                     go.position.Y = h * GameConstants.CubeSize + bbottom;
-                    go.texture = nTile;
+                    go.texture = plainTile;
                     go.transparent = true;
                     tiles.Add(go);
                 }
@@ -66,7 +66,7 @@ namespace QbTron3D
 
             // back wall
 
-            var xpos = GameConstants.CubeSize / 2;
+            var halfCube = GameConstants.CubeSize / 2;
             // Moves from the centre of the bottom row to the outer edge. The top and bottom walls
             // then sit at Y = ±height × CubeSize / 2.
             bbottom -= GameConstants.CubeSize / 2;
@@ -82,10 +82,10 @@ namespace QbTron3D
                     go = scene.Load("w1tile" + (width * d + idx), "tile", content);
                     go.position.X = w * GameConstants.CubeSize + bleft;
                     // Each wall tile is centred on its own layer at d * CubeSize + CubeSize / 2.
-                    go.position.Z = d * GameConstants.CubeSize + xpos;
+                    go.position.Z = d * GameConstants.CubeSize + halfCube;
                     go.position.Y = -bbottom;
 
-                    go.texture = nTile;
+                    go.texture = plainTile;
                     go.orientation.X = MathHelper.PiOver2;
                     go.transparent = true;
 
@@ -93,9 +93,9 @@ namespace QbTron3D
 
                     go = scene.Load("w2tile" + (width * d + idx), "tile", content);
                     go.position.X = w * GameConstants.CubeSize + bleft;
-                    go.position.Z = d * GameConstants.CubeSize + xpos;
+                    go.position.Z = d * GameConstants.CubeSize + halfCube;
                     go.position.Y = bbottom;
-                    go.texture = nTile;
+                    go.texture = plainTile;
                     go.orientation.X = -MathHelper.PiOver2;
                     go.transparent = true;
                     tiles.Add(go);
@@ -108,9 +108,9 @@ namespace QbTron3D
                     idx++;
                     go = scene.Load("w3tile" + (width * d + idx), "tile", content);
                     go.position.X = bleft - GameConstants.CubeSize / 2;
-                    go.position.Z = d * GameConstants.CubeSize + xpos;
+                    go.position.Z = d * GameConstants.CubeSize + halfCube;
                     go.position.Y = h * GameConstants.CubeSize + bbottom + GameConstants.CubeSize / 2;
-                    go.texture = nTile;
+                    go.texture = plainTile;
                     go.orientation.Y = MathHelper.PiOver2;
 
                     go.transparent = true;
@@ -118,9 +118,9 @@ namespace QbTron3D
 
                     go = scene.Load("w4tile" + (width * d + idx), "tile", content);
                     go.position.X = -bleft + GameConstants.CubeSize / 2;
-                    go.position.Z = d * GameConstants.CubeSize + xpos;
+                    go.position.Z = d * GameConstants.CubeSize + halfCube;
                     go.position.Y = h * GameConstants.CubeSize + bbottom + GameConstants.CubeSize / 2;
-                    go.texture = nTile;
+                    go.texture = plainTile;
                     go.orientation.Y = -MathHelper.PiOver2;
 
                     go.transparent = true;
@@ -193,7 +193,7 @@ namespace QbTron3D
             // matches use exact float equality.
             foreach (var go in tiles)
             {
-                go.texture = nTile;
+                go.texture = plainTile;
                 var data = datum.data;
 
                 for (var y = 0; y < data.Length; y++)
@@ -208,12 +208,12 @@ namespace QbTron3D
                                 if (go.position.X == x2pos || go.position.X == xpos)
                                 {
                                     if (go.position.Y == o.position.Y)
-                                        go.texture = hTile;
+                                        go.texture = highlightTile;
                                 }
                                 if (go.position.Y == y2pos || go.position.Y == ypos)
                                 {
                                     if (go.position.X == o.position.X)
-                                        go.texture = hTile;
+                                        go.texture = highlightTile;
                                 }
                             }
                         }
@@ -302,34 +302,34 @@ namespace QbTron3D
         public bool CanRotate(DatumPiece datum, Axis axis, float inc)
         {
             var result = true;
-            var dc = (DatumPiece)datum.Clone(); ;
+            var turned = (DatumPiece)datum.Clone(); ;
             switch (axis)
             {
                 case Axis.X:
                     if (inc > 0)
-                        dc.RotateRight();
+                        turned.RotateRight();
                     else
-                        dc.RotateLeft();
+                        turned.RotateLeft();
                     break;
 
                 case Axis.Y:
                     if (inc > 0)
-                        dc.RotateDown();
+                        turned.RotateDown();
                     else
-                        dc.RotateUp();
+                        turned.RotateUp();
                     break;
 
                 case Axis.Z:
                     if (inc > 0)
-                        dc.RotateZCCW();
+                        turned.RotateZCCW();
                     else
-                        dc.RotateZCW();
+                        turned.RotateZCW();
                     break;
 
                 default:
                     break;
             }
-            var gameObjects = dc.GameObjects;
+            var gameObjects = turned.GameObjects;
             foreach (var go in gameObjects)
             {
                 var index = CoordsToIndex(go.position);

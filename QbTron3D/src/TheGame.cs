@@ -80,13 +80,13 @@ namespace QbTron3D
         {
             GraphicsProxy.Init(graphics, Content);
             var explosionParticleSystem = new ExplosionParticleSystem(this, Content);
-            var smokePlumeParticleSystem = new ExplosionSmokeParticleSystem(this, Content);
+            var explosionSmokeParticleSystem = new ExplosionSmokeParticleSystem(this, Content);
 
             Components.Add(explosionParticleSystem);
-            Components.Add(smokePlumeParticleSystem);
+            Components.Add(explosionSmokeParticleSystem);
 
             // Menu does not exist yet, so play's Previous and Next are assigned below.
-            IGameState play = new PlayState(graphics, Content, explosionParticleSystem, smokePlumeParticleSystem, null, null);
+            IGameState play = new PlayState(graphics, Content, explosionParticleSystem, explosionSmokeParticleSystem, null, null);
             IGameState menu = new MenuState(graphics, Content);
             IGameState missions = new MissionState(graphics, Content, null, play);
             IGameState scores = new ScoresState(graphics, Content, menu, menu);

@@ -158,7 +158,7 @@ namespace QbTron3D.Tests
                 foreach (int score in new[] { 30, 205 })
                 {
                     for (int i = 0; i < 100; i++) panel.Score = score;
-                    Assert.Equal(score, GameHarness.Get<int>(panel, "oldScore"));
+                    Assert.Equal(score, GameHarness.Get<int>(panel, "displayedScore"));
                 }
             }
         }

@@ -531,11 +531,11 @@ namespace QbTron3D.GameObjects
 			{
 				if (message == string.Empty)
 				{
-					string[] tmpMsgs = computerWinMessages;
+					string[] endMessages = computerWinMessages;
 					switch (status)
 					{
 						case Status.Win:
-							tmpMsgs = ComputerFailMessages;
+							endMessages = ComputerFailMessages;
 							break;
 					}
 					if (status == Status.EndOfLevel)
@@ -546,7 +546,7 @@ namespace QbTron3D.GameObjects
 					}
 					else
 					{
-						message = GetRandomMessage(tmpMsgs);
+						message = GetRandomMessage(endMessages);
 					}
 				}
 				// Exactly one character is revealed every speechDelay milliseconds, until spoken

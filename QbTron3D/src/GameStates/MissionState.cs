@@ -84,8 +84,8 @@ namespace QbTron3D.GameStates
 
             this.q = q;
             font = content.Load<SpriteFont>(@"Fonts\Default");
-            var viewport1 = graphics.GraphicsDevice.Viewport;
-            var y = viewport1.Height/3;
+            var viewport = graphics.GraphicsDevice.Viewport;
+            var y = viewport.Height/3;
             // Centred using the width of line 1, so every line starts at the same left edge.
             var x = (graphics.GraphicsDevice.Viewport.Width - (int) (font.MeasureString(Mission[1]).X*scale)) / 2;
             this.textPos = new Vector2(x, y);

@@ -38,7 +38,7 @@ namespace QbTron3D.GameStates
         /// Base points per explosion. It is scaled by the difficulty value and by the square of the
         /// bonus in GenerateAutoSlide.
         /// </summary>
-        private readonly int Score = 200;
+        private readonly int ExplosionScore = 200;
         /// <summary>
         /// Added on each level end, times the difficulty value. It is added before the final-level
         /// check, so the last level pays it too.
@@ -120,11 +120,11 @@ namespace QbTron3D.GameStates
             // moves never affect the preview.
             staticCamera = new Camera(graphics) {Distance = -45, Elevation = -10};
 
-            var tmp = graphics.GraphicsDevice.Viewport.TitleSafeArea;
+            var titleSafeArea = graphics.GraphicsDevice.Viewport.TitleSafeArea;
             // Puts the preview in the bottom-right corner of the title-safe area. With Right 1216
             // and Bottom 684 it sits at (976, 484), 240 by 200.
-            nextRectangle.X = tmp.Right - nextRectangle.Width;
-            nextRectangle.Y = tmp.Bottom - nextRectangle.Height;
+            nextRectangle.X = titleSafeArea.Right - nextRectangle.Width;
+            nextRectangle.Y = titleSafeArea.Bottom - nextRectangle.Height;
             qbTron = new QbTron(graphics);
         }
 
@@ -528,7 +528,7 @@ namespace QbTron3D.GameStates
                     bonus = exploder.Explode();
                     // Example: with base 200, difficulty value 2 and bonus 3, the score goes up by
                     // 200 * 2 * 9 = 3600.
-                    score += Score*(int) MainOptions.Instance["Difficulty"].Value*(int)Math.Pow(bonus, 2);
+                    score += ExplosionScore*(int) MainOptions.Instance["Difficulty"].Value*(int)Math.Pow(bonus, 2);
                     GenerateNewDatum();
                 }
 
@@ -809,28 +809,28 @@ namespace QbTron3D.GameStates
         /// </summary>
         protected virtual void ProcessXBoxInputs()
         {
-            var gameState = GamePad.GetState(BaseState.controllingPlayer);
+            var gamePadState = GamePad.GetState(BaseState.controllingPlayer);
 
             // Start, and B when the dialog is closed, open the pause dialog. B closes it again
             // when it is open.
-            if (Util.SinglePress(Buttons.Start, gameState, previousGamePadState))
+            if (Util.SinglePress(Buttons.Start, gamePadState, previousGamePadState))
             {
                 gameOptionsDlg.Show();
             }
 
-            else if (Util.SinglePress(Buttons.A, gameState, previousGamePadState))
+            else if (Util.SinglePress(Buttons.A, gamePadState, previousGamePadState))
             {
                 RotateDatumDown();
             }
-            else if (Util.SinglePress(Buttons.Y, gameState, previousGamePadState))
+            else if (Util.SinglePress(Buttons.Y, gamePadState, previousGamePadState))
             {
                 RotateDatumLeft();
             }
-            else if (Util.SinglePress(Buttons.X, gameState, previousGamePadState))
+            else if (Util.SinglePress(Buttons.X, gamePadState, previousGamePadState))
             {
                 RotateDatumZCW();
             }
-            else if (Util.SinglePress(Buttons.B, gameState, previousGamePadState))
+            else if (Util.SinglePress(Buttons.B, gamePadState, previousGamePadState))
             {
                 if(gameOptionsDlg.IsActive)
                 {
@@ -841,70 +841,70 @@ namespace QbTron3D.GameStates
                     gameOptionsDlg.Show();
                 }
             }
-            else if (Util.SinglePress(Buttons.Start, gameState, previousGamePadState))
+            else if (Util.SinglePress(Buttons.Start, gamePadState, previousGamePadState))
             {
                 gameOptionsDlg.Show();
             }
-            else if (Util.SinglePress(Buttons.LeftTrigger, gameState, previousGamePadState))
+            else if (Util.SinglePress(Buttons.LeftTrigger, gamePadState, previousGamePadState))
             {
             }
-            else if (gameState.IsButtonDown(Buttons.RightTrigger))
+            else if (gamePadState.IsButtonDown(Buttons.RightTrigger))
             {
                 // Held, not single-press, so holding the trigger keeps pushing the datum in, one
                 // slide after another.
                 MoveDatum(Direction.Forth);
             }
-            else if (Util.SinglePress(Buttons.LeftShoulder, gameState, previousGamePadState))
+            else if (Util.SinglePress(Buttons.LeftShoulder, gamePadState, previousGamePadState))
             {
                 // do nothing!
             }
-            else if (Util.SinglePress(Buttons.RightShoulder, gameState, previousGamePadState))
+            else if (Util.SinglePress(Buttons.RightShoulder, gamePadState, previousGamePadState))
             {
             }
 
             // The D-pad is checked separately from the buttons above, so the camera can turn in
             // the same frame as a button action.
-            if (gameState.DPad.Left == ButtonState.Pressed)
+            if (gamePadState.DPad.Left == ButtonState.Pressed)
             {
                 ChangeCameraYAngle(-cameraAngleIncrement);
             }
-            if (gameState.DPad.Right == ButtonState.Pressed)
+            if (gamePadState.DPad.Right == ButtonState.Pressed)
             {
                 ChangeCameraYAngle(cameraAngleIncrement);
             }
 
-            if (gameState.ThumbSticks.Right.X < -Constants.Tolerance)
+            if (gamePadState.ThumbSticks.Right.X < -Constants.Tolerance)
             {
                 RotateDatumLeft();
             }
-            else if (gameState.ThumbSticks.Right.X > Constants.Tolerance)
+            else if (gamePadState.ThumbSticks.Right.X > Constants.Tolerance)
             {
                 RotateDatumRight();
             }
 
-            if (gameState.ThumbSticks.Right.Y > Constants.Tolerance)
+            if (gamePadState.ThumbSticks.Right.Y > Constants.Tolerance)
             {
                 RotateDatumUp();
             }
-            else if (gameState.ThumbSticks.Right.Y < -Constants.Tolerance)
+            else if (gamePadState.ThumbSticks.Right.Y < -Constants.Tolerance)
             {
                 RotateDatumDown();
             }
 
-            if (gameState.ThumbSticks.Left.X > Constants.Tolerance)
+            if (gamePadState.ThumbSticks.Left.X > Constants.Tolerance)
             {
                 MoveDatum(Direction.Right);
             }
-            else if (gameState.ThumbSticks.Left.X < -Constants.Tolerance)
+            else if (gamePadState.ThumbSticks.Left.X < -Constants.Tolerance)
             {
                 MoveDatum(Direction.Left);
             }
 
-            if (gameState.ThumbSticks.Left.Y > Constants.Tolerance)
+            if (gamePadState.ThumbSticks.Left.Y > Constants.Tolerance)
             {
                 MoveDatum(Direction.Up);
             }
-            else if (gameState.ThumbSticks.Left.Y < -Constants.Tolerance)
+            else if (gamePadState.ThumbSticks.Left.Y < -Constants.Tolerance)
             {
                 MoveDatum(Direction.Down);
             }
@@ -915,7 +915,7 @@ namespace QbTron3D.GameStates
                 RestoreCamera();
             }
 
-            previousGamePadState = gameState;
+            previousGamePadState = gamePadState;
         }
 
         public override void UnloadContent()

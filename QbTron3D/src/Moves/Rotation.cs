@@ -38,12 +38,12 @@ namespace QbTron3D.Moves
                 if (!stack.CanRotate(piece, axis, increment))
                 {
                     // Is there a legal move near?  If so update piece's position.
-                    DatumPiece shiftRight = (DatumPiece) piece.Clone();
+                    DatumPiece shifted = (DatumPiece) piece.Clone();
                     // A clone is tested so that the real piece moves only when a kick works.
                     foreach (Vector3 adjustment in Adjustments)
                     {
-                        shiftRight.Position = piece.Position + adjustment;
-                        if (stack.CanRotate(shiftRight, axis, increment))
+                        shifted.Position = piece.Position + adjustment;
+                        if (stack.CanRotate(shifted, axis, increment))
                         {
                             piece.Position += adjustment;
                             break;

@@ -15,7 +15,7 @@ namespace QbTron3D.Panels
         /// many segments.
         /// </summary>
         private static readonly int MaxLevels = 10;
-        private static readonly int LevelIndicatorSize = 40;
+        private static readonly int StackIndicatorSize = 40;
 
         private int level;
         private float progress;
@@ -57,7 +57,7 @@ namespace QbTron3D.Panels
             for (int i = 0; i < stackIndicators.Length; i++)
             {
                 // Textures of one solid colour, built in code, one for each stack colour.
-                stackIndicators[i] = new Texture2D(graphics.GraphicsDevice, (int)(LevelIndicatorSize * scale), (int)(LevelIndicatorSize * scale),
+                stackIndicators[i] = new Texture2D(graphics.GraphicsDevice, (int)(StackIndicatorSize * scale), (int)(StackIndicatorSize * scale),
                                                    0, TextureUsage.None, SurfaceFormat.Color);
                 int pixelCount = stackIndicators[i].Width*stackIndicators[i].Height;
                 Color color = Color.Black;

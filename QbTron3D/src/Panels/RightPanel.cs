@@ -20,7 +20,7 @@ namespace QbTron3D.Panels
         private Rectangle nextImageRect;
         private SpriteFont font;
 
-        private int oldScore;
+        private int displayedScore;
         private int scoreInc;
         private int score;
         private int hiScore;
@@ -34,13 +34,13 @@ namespace QbTron3D.Panels
         /// Tint for the next-piece image; it is set in the static constructor because the alpha has
         /// to be changed after copying White.
         /// </summary>
-        private static readonly Color Color;
+        private static readonly Color NextImageColor;
 
         static RightPanel()
         {
-            Color = Color.White;
+            NextImageColor = Color.White;
             // An alpha of 200 lets the panel show faintly through the next-piece image.
-            Color.A = 200;
+            NextImageColor.A = 200;
         }
 
         public RightPanel(GraphicsDeviceManager graphics, ContentManager content)
@@ -62,8 +62,8 @@ namespace QbTron3D.Panels
         }
 
         /// <summary>
-        /// The displayed score (oldScore) counts up toward the real score by scoreInc each time
-        /// this is set, so set it every frame to animate.
+        /// The displayed score counts up toward the real score by scoreInc each time this is set, so
+        /// set it every frame to animate.
         /// </summary>
         public int Score
         {
@@ -73,18 +73,18 @@ namespace QbTron3D.Panels
                 // counting toward the new one.
                 if (value != score)
                 {
-                    if (oldScore != score)
+                    if (displayedScore != score)
                     {
-                        oldScore = score;
+                        displayedScore = score;
                     }
                 }
                 // Increment displayed value by at least 1, stopping at the real score
-                else if (oldScore < score)
-                    oldScore = Math.Min(oldScore + Math.Max(scoreInc, 1), score);
+                else if (displayedScore < score)
+                    displayedScore = Math.Min(displayedScore + Math.Max(scoreInc, 1), score);
                 // The step is worked out only while the display has caught up. For example, going
                 // from 1000 to 1500 gives a step of 10, so the count takes 50 sets.
-                if (score == oldScore)
-                    scoreInc = (value - oldScore)/50;
+                if (score == displayedScore)
+                    scoreInc = (value - displayedScore)/50;
                 score = value;
             }
         }
@@ -127,7 +127,7 @@ namespace QbTron3D.Panels
             if (nextImage != null)
             {
                 spriteBatch.Begin();
-                spriteBatch.Draw(nextImage, nextImageRect, Color);
+                spriteBatch.Draw(nextImage, nextImageRect, NextImageColor);
                 DrawGameInfo();
                 spriteBatch.End();
             }
@@ -137,7 +137,7 @@ namespace QbTron3D.Panels
         {
             Vector2 pos = new Vector2(panelRect.X + 115*scale, 420*scale);
             // The animated value is drawn rather than score, padded to eight digits.
-            spriteBatch.DrawString(font, oldScore.ToString("00000000"), pos, TextColor, 0f, Vector2.Zero, scale,
+            spriteBatch.DrawString(font, displayedScore.ToString("00000000"), pos, TextColor, 0f, Vector2.Zero, scale,
                                    SpriteEffects.None, 0f);
             pos.Y += 53*scale;
 
