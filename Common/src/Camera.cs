@@ -291,8 +291,8 @@ namespace Common
 			
 			v = new Vector3(0.0f, 0.0f, 0.0f);
 			size = v2 - Project(v);
-			size.X = (float)Math.Abs(size.X);
-			size.Y = (float)Math.Abs(size.Y);
+			size.X = Math.Abs(size.X);
+			size.Y = Math.Abs(size.Y);
 			return size;
 		}
 

@@ -379,7 +379,6 @@ namespace Common
                     // keep the last projection assigned to them.
                     effect.World = Matrix.CreateRotationZ(gameObject.orientation.Z) * Matrix.CreateScale(scale) * Matrix.CreateTranslation(position);
                     effect.DiffuseColor = gameObject.color.ToVector3();
-                    effect.DiffuseColor = gameObject.color.ToVector3();
                 }
                 mesh.Draw();
             }

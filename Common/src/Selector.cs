@@ -19,7 +19,6 @@ namespace Common
 		private static readonly float RotationSpeed = 0.02f;
 		private static readonly float Amplitude = 3;
         public Vector3 animatedPosition;
-        private Vector3 temp;
         
         public int level = 1;
         
@@ -28,7 +27,6 @@ namespace Common
             // Tipped a quarter turn about X to stand the model up.
             orientation.X = -(float)Math.PI / 2;
             position = new Vector3(0, 0, 0);
-            temp = position;
             color = Color.SkyBlue;
         }
 

@@ -205,8 +205,7 @@ namespace Common
 		
 		public static GameSave LoadGame(string user, ContentManager content)
 		{
-			GameSave save = (GameSave) Load(GetUserFileName(user, SaveFile), typeof(GameSave));
-			return save;
+			return (GameSave) Load(GetUserFileName(user, SaveFile), typeof(GameSave));
 		}
 
 		public static void SaveGame(GameSave save, string user)
@@ -216,8 +215,7 @@ namespace Common
 
 		public static OptionsSave LoadOptions(string user)
 		{
-			OptionsSave options = (OptionsSave)Load(GetUserFileName(user, OptionsFile), typeof(OptionsSave));
-			return options;
+			return (OptionsSave)Load(GetUserFileName(user, OptionsFile), typeof(OptionsSave));
 		}
 
 		public static void SaveOptions(OptionsSave options, string user)

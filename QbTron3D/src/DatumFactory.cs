@@ -48,7 +48,7 @@ namespace QbTron3D
      DatumPiece result = null;
      // Difficulty is read once per piece, so a change in options only affects pieces created
      // afterwards.
-     var difficulty = (Common.Options.BaseOptions.Difficulty)((Common.Options.BaseOptions)Common.Options.MainOptions.Instance)["Difficulty"].Value;
+     var difficulty = (Common.Options.BaseOptions.Difficulty)Common.Options.MainOptions.Instance["Difficulty"].Value;
   
      switch (shape)
      {
@@ -56,8 +56,7 @@ namespace QbTron3D
              result = new DatumPiece();
              for (int i = 0; i < 3; i++)
              {
-                 var item = scene.Load("cube" + id++, "cube", content);
-                 result.data[i][1][1] = item;
+                 result.data[i][1][1] = scene.Load("cube" + id++, "cube", content);
              }
              break;
 
@@ -65,23 +64,19 @@ namespace QbTron3D
              result = new DatumPiece();
              for (int i = 0; i < 3; i++)
              {
-                 var item = scene.Load("cube" + id++, "cube", content);
-                 result.data[i][1][1] = item;
+                 result.data[i][1][1] = scene.Load("cube" + id++, "cube", content);
              }
-             var temp = scene.Load("cube" + id++, "cube", content);
-             result.data[0][2][1] = temp;
+             result.data[0][2][1] = scene.Load("cube" + id++, "cube", content);
 
              switch (difficulty)
              {
                  case Common.Options.BaseOptions.Difficulty.Hard:
-                     temp = scene.Load("cube" + id++, "cube", content);
-                     result.data[2][0][2] = temp;
+                     result.data[2][0][2] = scene.Load("cube" + id++, "cube", content);
                      // Hard falls through to Medium, so Hard adds both extra cubes: 4 base cubes
                      // become 6, while Medium gives 5. Easy adds none.
                      goto case Common.Options.BaseOptions.Difficulty.Medium;
                  case Common.Options.BaseOptions.Difficulty.Medium:
-                     temp = scene.Load("cube" + id++, "cube", content);
-                     result.data[2][0][1] = temp;
+                     result.data[2][0][1] = scene.Load("cube" + id++, "cube", content);
                      break;
              }
              break;
@@ -90,20 +85,16 @@ namespace QbTron3D
              result = new DatumPiece();
              for (int i = 0; i < 3; i++)
              {
-                 var item = scene.Load("cube" + id++, "cube", content);
-                 result.data[i][0][1] = item;
+                 result.data[i][0][1] = scene.Load("cube" + id++, "cube", content);
              }
-             var stem = scene.Load("cube" + id++, "cube", content);
-             result.data[1][1][1] = stem;
+             result.data[1][1][1] = scene.Load("cube" + id++, "cube", content);
              switch (difficulty)
              {
                  case Common.Options.BaseOptions.Difficulty.Hard:
-                     stem = scene.Load("cube" + id++, "cube", content);
-                     result.data[1][0][2] = stem;
+                     result.data[1][0][2] = scene.Load("cube" + id++, "cube", content);
                      goto case Common.Options.BaseOptions.Difficulty.Medium;
                  case Common.Options.BaseOptions.Difficulty.Medium:
-                     stem = scene.Load("cube" + id++, "cube", content);
-                     result.data[1][1][0] = stem;
+                     result.data[1][1][0] = scene.Load("cube" + id++, "cube", content);
                      break;
              }
              break;
@@ -114,19 +105,16 @@ namespace QbTron3D
              {
                  for (int j = 0; j < 2; j++)
                  {
-                     var item = scene.Load("cube" + id++, "cube", content);
-                     result.data[i][j][1] = item;
+                     result.data[i][j][1] = scene.Load("cube" + id++, "cube", content);
                  }
              }
              switch (difficulty)
              {
                  case Common.Options.BaseOptions.Difficulty.Hard:
-                     temp = scene.Load("cube" + id++, "cube", content);
-                     result.data[0][1][2] = temp;
+                     result.data[0][1][2] = scene.Load("cube" + id++, "cube", content);
                      goto case Common.Options.BaseOptions.Difficulty.Medium;
                  case Common.Options.BaseOptions.Difficulty.Medium:
-                     temp = scene.Load("cube" + id++, "cube", content);
-                     result.data[1][0][0] = temp;
+                     result.data[1][0][0] = scene.Load("cube" + id++, "cube", content);
                      break;
              }
              break;
@@ -137,21 +125,18 @@ namespace QbTron3D
              {
                  for (int j = 0; j < 2; j++)
                  {
-                     var item = scene.Load("cube" + id++, "cube", content);
                      // Offsetting j by i shifts the second row along one step: row 0 fills [0][0]
                      // and [0][1], row 1 fills [1][1] and [1][2], which forms the Z.
-                     result.data[i][j + i][1] = item;
+                     result.data[i][j + i][1] = scene.Load("cube" + id++, "cube", content);
                  }
              }
              switch (difficulty)
              {
                  case Common.Options.BaseOptions.Difficulty.Hard:
-                     temp = scene.Load("cube" + id++, "cube", content);
-                     result.data[1][2][2] = temp;
+                     result.data[1][2][2] = scene.Load("cube" + id++, "cube", content);
                      goto case Common.Options.BaseOptions.Difficulty.Medium;
                  case Common.Options.BaseOptions.Difficulty.Medium:
-                     temp = scene.Load("cube" + id++, "cube", content);                    
-                     result.data[0][0][0] = temp;
+                     result.data[0][0][0] = scene.Load("cube" + id++, "cube", content);
                      break;
              }
              break;

@@ -327,8 +327,6 @@ namespace QbTron3D
                 rgb = (uint)(0x12000000 | rgb);
                 palette[index++] = rgb;
             }
-            index = 0;
-
         }
 
         /// <summary>
@@ -358,7 +356,6 @@ namespace QbTron3D
                 palette[255 - index] = rgb;
             }
             palette[127] = rgb;
-            index = 0;
         }
 
 
@@ -376,8 +373,7 @@ namespace QbTron3D
             {
                 for (var y = 0; y < height; y++)
                 {
-                    var color = (int)((plasma[index] + shift) % 255);
-                    newPlasmaBuffer[index] = (uint)color;
+                    newPlasmaBuffer[index] = (plasma[index] + shift) % 255;
                     index++;
                 }
             }

@@ -137,13 +137,12 @@ namespace QbTron3D
         private Vector3 CoordsToIndex(Vector3 pos)
         {
             var halfCubeSize = GameConstants.CubeSize / 2;
-            var bbottom = halfCubeSize;
 
             //indexes
             //ceiling is good  
             var index = new Vector3(
                (float)System.Math.Ceiling((pos.X - halfCubeSize) / GameConstants.CubeSize + width / 2f),
-               (float)System.Math.Ceiling((pos.Y - bbottom) / GameConstants.CubeSize + height / 2f),
+               (float)System.Math.Ceiling((pos.Y - halfCubeSize) / GameConstants.CubeSize + height / 2f),
                (float)System.Math.Ceiling(pos.Z / GameConstants.CubeSize) - 1f);
 
             return index;
@@ -302,7 +301,7 @@ namespace QbTron3D
         public bool CanRotate(DatumPiece datum, Axis axis, float inc)
         {
             var result = true;
-            var turned = (DatumPiece)datum.Clone(); ;
+            var turned = (DatumPiece)datum.Clone();
             switch (axis)
             {
                 case Axis.X:

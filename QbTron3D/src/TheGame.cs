@@ -207,8 +207,7 @@ namespace QbTron3D
                         if (playState.QbTron.Lost)
                         {
                             gameState.Next = gameState.GetState(typeof(EndState));
-                            var score = HiScore.Instance;
-                            if (score.HasNew)
+                            if (HiScore.Instance.HasNew)
                                 gameState.Next.Next = gameState.GetState(typeof(ScoresState));
                             else
                                 gameState.Next.Next = gameState.GetState(typeof(MenuState));

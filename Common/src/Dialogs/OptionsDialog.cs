@@ -52,12 +52,8 @@ namespace Common.Dialogs
 			{
 				base.Draw();
 
-                Color gray = Color.Gray;
-                gray.A = 200;
-
-				// Disabled entries use this fixed dark gray; the translucent gray set just above
-				// is overwritten and never drawn.
-				gray = new Color(80,80,80);
+				// Disabled entries use this fixed dark gray.
+				Color gray = new Color(80,80,80);
 
 
 				spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
@@ -197,14 +193,14 @@ namespace Common.Dialogs
 					FireClosedEvent(UserAction.OK);
 				}
 			}
-			else if (((keyboard.IsKeyDown (Keys.Up)) && (Dialog.previousKeyboardState.IsKeyUp (Keys.Up))))
+			else if (keyboard.IsKeyDown(Keys.Up) && previousKeyboardState.IsKeyUp(Keys.Up))
 			{
-					DecrementIndex ();
-				}
-			else if (((keyboard.IsKeyDown (Keys.Down)) && (Dialog.previousKeyboardState.IsKeyUp (Keys.Down))))
+				DecrementIndex();
+			}
+			else if (keyboard.IsKeyDown(Keys.Down) && previousKeyboardState.IsKeyUp(Keys.Down))
 			{
-					IncrementIndex ();
-				}
+				IncrementIndex();
+			}
 
 			// Must run on every call, or the next press is judged against a stale state.
 			previousKeyboardState = keyboard;

@@ -134,7 +134,6 @@ namespace Common.GameStates {
             // The logo is rendered into the pane texture with the elevation mirrored, then the
             // elevation is restored before the full scene is drawn so the main view is unaffected.
             float e = scene.Camera.Elevation;
-            float v = scene.Camera.ViewAngle;
             scene.Camera.Elevation = -e;
             pane.texture = GraphicsProxy.GameObjectsToTexture(paneRect, new GameObject[] { logo }, scene.Camera.ViewMatrix, scene.Camera.ProjectionMatrix);
             scene.Camera.Elevation = e;

@@ -214,9 +214,8 @@ namespace QbTron3D.GameObjects
 				wheels[i].scale = .08f;
 			}
 
-            wheelTxt = content.Load<Texture2D>("Textures\\face");
-            head = new DefaultGameObject(content.Load<Model>("Meshes\\qbtron"));
-			head.texture = wheelTxt;
+			head = new DefaultGameObject(content.Load<Model>("Meshes\\qbtron"));
+			head.texture = content.Load<Texture2D>("Textures\\face");
 			head.color = Color.White;
 			font = content.Load<SpriteFont>("Fonts\\Default");
 
@@ -551,8 +550,7 @@ namespace QbTron3D.GameObjects
 				}
 				// Exactly one character is revealed every speechDelay milliseconds, until spoken
 				// matches message.
-				char append = message[spoken.Length];
-				spoken += append;
+				spoken += message[spoken.Length];
 				lastSpoken = DateTime.Now;
 			}
 		}

@@ -76,13 +76,12 @@ namespace QbTron3D.GameStates
         /// </summary>
         public override void LoadContent()
         {
-            GameObject q = new DefaultGameObject(content.Load<Model>(@"Meshes\q"));
+            q = new DefaultGameObject(content.Load<Model>(@"Meshes\q"));
             q.position.Y = -10f;
             q.transparent = true;
             q.color = Color.White;
             q.texture = content.Load<Texture2D>(@"Textures\datum_tr");
 
-            this.q = q;
             font = content.Load<SpriteFont>(@"Fonts\Default");
             var viewport = graphics.GraphicsDevice.Viewport;
             var y = viewport.Height/3;
