@@ -92,7 +92,7 @@ namespace QbTron3D
         public float Progress
         {
             // The share of datums handed out, from 0 to 1, shown on the left panel's dial.
-            get { return ((float) datumCount/(float) totalDatums); }
+            get { return (float) datumCount/totalDatums; }
         }
 
         /// <summary>
@@ -106,8 +106,7 @@ namespace QbTron3D
                 float halfDatumCount = totalDatums/2.0f;
 
                 // The wait stays at minRate for the first half, then drops as the count grows.
-                // With 2000 and 100 datums, count 100 gives 2000 - 800 × 0.5/0.5... worked out it
-                // is 1200.
+                // With 2000 and 100 datums, count 100 gives 2000 - 800 × (50 / 50) = 1200.
                 if (datumCount > halfDatumCount)
                 {
                     // Make things hard toward the end by decreasing rate to 60%.
@@ -149,9 +148,9 @@ namespace QbTron3D
                 pos.Y = GameConstants.CubeSize/2;
             // The piece starts two slices short of the stack depth along Z.
             pos.Z += (StackDepth - 2)*GameConstants.CubeSize;
-            // Narrow stacks of 3 or less get an extra cube of offset, since cubes are 10 units.
-            pos.X = stackWidth > 3 ? pos.X - 10 : pos.X - 20;
-            pos.Y = stackHeight > 3 ? pos.Y - 10 : pos.Y - 20;
+            // Narrow stacks of 3 or less get an extra cube of offset.
+            pos.X = stackWidth > 3 ? pos.X - GameConstants.CubeSize : pos.X - 2 * GameConstants.CubeSize;
+            pos.Y = stackHeight > 3 ? pos.Y - GameConstants.CubeSize : pos.Y - 2 * GameConstants.CubeSize;
             current.Position = pos;
 
             datumCount++;

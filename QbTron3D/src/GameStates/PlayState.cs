@@ -194,7 +194,7 @@ namespace QbTron3D.GameStates
             stack.LoadTiles(scene, content);
             exploder = new SliceExploder(stack, scene.Camera, explosion, smoke);
             // Pulls the camera back by the stack's depth plus 1.75 times its width, in cube units.
-            // With depth 10, width 5 and CubeSize 2 that gives -20 - 17.5 = -37.5.
+            // With depth 10, width 5 and CubeSize 10 that gives -100 - 87.5 = -187.5.
             scene.Camera.Distance = -currentLevel.StackDepth * GameConstants.CubeSize -
                 GameConstants.CubeSize * currentLevel.StackWidth*1.75f;
 
